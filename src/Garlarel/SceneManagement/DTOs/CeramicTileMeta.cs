@@ -1,0 +1,10 @@
+/*
+ * Wraps a single resource record as tile metadata.
+ */
+namespace Garlarel.SceneManagement.DTOs
+{
+    public class CeramicTileMeta
+    {
+        public CeramicResource Resource;
+    }
+}

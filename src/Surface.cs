@@ -1,0 +1,81 @@
+/*
+ * Holds one floor, ceiling or wall face: its ids, coordinate frame, rotation, polygon, material
+ * and boxes. It is built either empty or from a loaded ceramic surface. Every instance subscribes
+ * to the surface visibility toggle, which shows or hides the surface unless it is a floor.
+ */
+using Garlarel;
+using Garlarel.RoomBuilderModule.Parts;
+using Garlarel.SceneManagement;
+using Garlarel.SceneManagement.DTOs;
+using Garlarel.Tools;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Surface : BlackWindowHolder, IGuidHolder
+{
+    public bool IsFloor;
+    public string Guid
+    {
+        get => Ids.scene_guid;
+        // Setting the guid is handed to SurfaceGuidSetter rather than written here.
+        set => SurfaceGuidSetter.SetGuid(value, this);
+    }
+
+    public CoordinateSystem CoordinateSystem;
+    public Quaternion Rotation;
+
+    public Polygon Polygon;
+    public WallIds Ids;
+
+    public Material Material;
+    public MeshCollider MeshCollider;
+
+    public List<Box> Boxes;
+    public bool Visible;
+
+    public CeramicSurfaceType Type;
+    public Surface()
+    {
+        Ids = new WallIds();
+        Visible = true;
+        Type = CeramicSurfaceType.Face;
+        Boxes = new List<Box>();
+        // The static event keeps a reference to each surface.
+        BuildModeToggle.OnSurfacesVisionChange += VisionChange;
+    }
+
+    public Surface(CeramicSurface ceramicSurface) : this()
+    {
+        Ids.scene_guid = ceramicSurface.guid;
+        Visible = ceramicSurface.visible;
+        Type = ceramicSurface.type;
+
+        // Converts the matrix from Z-up right-handed to Y-up left-handed and subtracts the scene
+        // offset from its translation column.
+        var m = ceramicSurface.matrix.ToUnityMatrix(CoordinateSystemOrientation.YUpLeftHanded, CoordinateSystemOrientation.ZUpRightHanded);
+        var vp = m.GetColumn(3);
+        vp -= (Vector4)SceneLoader.SceneOffset;
+        m.SetColumn(3, vp);
+        CoordinateSystem = new CoordinateSystem(m);
+        var m2 = ceramicSurface.matrix.ToUnityMatrix(CoordinateSystemOrientation.ZUpRightHanded);
+
+        var v2 = m2.GetColumn(1);
+        var v3 = m2.GetColumn(2);
+        // Looks along the negative second column, with the third column as up.
+        Rotation = Quaternion.LookRotation(-v2, v3);
+
+        if (ceramicSurface.Material != null)
+        {
+            // An unknown material name leaves Material null.
+            if (Garlarel.DataManagement.CeramicObjectsStorage.Instance.Materials.TryGetValue(ceramicSurface.Material, out Material m3))
+                Material = m3;
+        }
+    }
+
+    void VisionChange(bool value)
+    {
+        if (!this.IsFloor)
+            if (Mesh != null)
+                Mesh.gameObject.SetActive(value);
+    }
+}
