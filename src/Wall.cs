@@ -38,7 +38,7 @@ public class Wall : IMeshContainer, IGuidHolder
     public Floor Floor;
     public List<IDoorway> Doorways;
 
-    public Wall(WallCorner start, WallCorner end, float leftOffset, float rightOffset, Floor floor)
+    public Wall(WallCorner start, WallCorner end, float leftOffset, float rightOffset, Floor floor = null)
     {
         StartCorner = start;
         EndCorner = end;

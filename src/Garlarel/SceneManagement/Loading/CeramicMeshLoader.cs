@@ -118,7 +118,7 @@ namespace Garlarel.SceneManagement.Loading
                 // Every failure, including the loader's own exceptions, is rethrown with the
                 // original as the inner exception. Callers therefore see a single exception type
                 // and no partial result.
-                throw new CeramicMeshLoadingException("Inner exception.", exception: ex);
+                throw new CeramicMeshLoadingException("Inner exception.", innerException: ex);
             }
 
             return result;

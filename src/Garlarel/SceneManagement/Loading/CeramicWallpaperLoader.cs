@@ -23,7 +23,7 @@ namespace Garlarel.SceneManagement.Loading
             {
                 if (surface.Type == CeramicSurfaceType.Canvas)
                 {
-                    MeshFactory.Surface.UpdateMesh(surface, out _);
+                    MeshBuilding.MeshFactory.Surface.UpdateMesh(surface, out _);
                     surface.Mesh.GetComponent<MeshRenderer>().enabled = false;
                 }
             }
