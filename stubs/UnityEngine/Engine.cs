@@ -210,6 +210,7 @@ namespace UnityEngine.SceneManagement
         /// <summary>Host side: what each scene holds; scenes themselves are not rebuilt here.</summary>
         public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
         public static string ActiveScene { get; private set; }
+        public static GameObject[] GetRootGameObjects() => GameObject.All.Where(g => g.transform.parent == null).ToArray();
 
         /// <summary>As in Unity, the switch happens at the end of the frame.</summary>
         public static void LoadScene(string name) => PlayerLoop.PendingScene = name;
