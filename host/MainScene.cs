@@ -52,6 +52,9 @@ public class MainScene
     public static MainScene Create()
     {
         PlayerLoop.Install();
+        // A new scene starts from an empty world, as loading a Unity scene does.
+        foreach (var root in UnityEngine.SceneManagement.SceneManager.GetRootGameObjects())
+            Object.DestroyImmediate(root);
         var scene = new MainScene { Settings = new Settings { PresetPool = BuiltinPresets() } };
         SettingsProvider.Settings = scene.Settings;
 

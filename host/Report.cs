@@ -12,10 +12,10 @@ public static class Report
     public static string F(float v) => v.ToString("0.00", CultureInfo.InvariantCulture);
     public static string V(Vector3 v) => $"({F(v.x)}, {F(v.y)}, {F(v.z)})";
 
-    public static void Hierarchy(TextWriter output)
+    public static void Hierarchy(TextWriter output, GameObject root = null)
     {
-        foreach (var root in SceneManager.GetRootGameObjects())
-            Node(output, root, 0);
+        foreach (var go in root == null ? SceneManager.GetRootGameObjects() : new[] { root })
+            Node(output, go, 0);
     }
 
     private static void Node(TextWriter output, GameObject go, int depth)

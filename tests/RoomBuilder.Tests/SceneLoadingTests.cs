@@ -1,6 +1,13 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using Garlarel;
+using Garlarel.DataManagement;
+using Garlarel.Exceptions;
+using Garlarel.SceneManagement.DTOs;
+using Garlarel.SceneManagement.Loading;
 using UnityEngine;
 using Xunit;
 
@@ -8,18 +15,165 @@ using Xunit;
 
 public class SceneLoadingTests
 {
+    private static readonly string Jscene = Path.Combine(Program.Samples, "Sample_Room.jscene");
+    private static readonly string Folder = Path.Combine(Program.Samples, "Sample_Room");
+
+    private static string Tree()
+    {
+        var text = new StringWriter();
+        Report.Hierarchy(text);
+        return string.Join("\n", text.ToString().Split('\n').Where(l => !l.Contains("Observer")));
+    }
+
     [Fact]
     public void LoadsTheSampleSceneFromDisk()
     {
         var scene = MainScene.Create();
-        var task = scene.LocalSceneLoader.LoadScene(Path.Combine(Program.Samples, "Sample_Room.jscene"), Path.Combine(Program.Samples, "Sample_Room"));
-        Assert.True(Program.Await(task));
+        Assert.True(Program.Await(scene.LocalSceneLoader.LoadScene(Jscene, Folder)));
 
         var table = GameObject.Find("Table meshPart");
         Assert.Equal(36, table.GetComponent<MeshFilter>().sharedMesh.vertexCount);
         Assert.Equal("Wood", table.GetComponent<MeshRenderer>().sharedMaterial.name);
         var room = SceneLoader.LoadedBuilding.Floors[0].Rooms.Single(r => !r.Ground.Clockwise);
-        Assert.Equal(GuidDictionary.LoadedSurfaces.Values.First(s => s.Mesh.GetComponent<MeshRenderer>().sharedMaterial.name == "Tile1"), room.Ground.Surface);
+        Assert.Equal("Tile1", room.Ground.Surface.Material.name);
         Assert.Equal(new Vector3(2, 2.5f, 1.5f), LoadedSceneData.Lights.Single(l => l.Item2.name == "Ceiling lamp").Item1.transform.position);
+        var green = GameObject.Find("Green window").GetComponent<GreenWindow>();
+        Assert.Equal(1, green.YellowWindowCount);
+        Assert.Equal(3, green.transform.Find("Row row1").childCount);
     }
+
+    [Fact]
+    public void LoadsTheSameSceneOverHttp()
+    {
+        var disk = MainScene.Create();
+        Assert.True(Program.Await(disk.LocalSceneLoader.LoadScene(Jscene, Folder)));
+        var expected = Tree();
+
+        using var server = new HttpFolderServer(Program.Samples, 8812);
+        var scene = MainScene.Create();
+        scene.SceneLoader.PathToJson = server.Prefix + "Sample_Room.jscene";
+        scene.SceneLoader.PathToResourcesFolder = server.Prefix + "Sample_Room";
+        Assert.True(Program.Await(scene.SceneLoader.RunAsync(new WebRequestDataProvider(scene.Settings))));
+        Assert.Equal(expected, Tree());
+
+        var missing = new WebRequestDataProvider(scene.Settings).GetStreamAsync(server.Prefix + "nothing.png");
+        PlayerLoop.RunUntil(() => missing.IsCompleted, 2000);
+        Assert.IsType<NetworkException>(missing.Exception.InnerException);
+    }
+
+    [Fact]
+    public void WalkingIntoTheRoomTurnsItsLightOn()
+    {
+        var scene = MainScene.Create();
+        Assert.True(Program.Await(scene.LocalSceneLoader.LoadScene(Jscene, Folder)));
+        var player = new GameObject("Player");
+        player.AddComponent<Rigidbody>();
+        player.AddComponent<BoxCollider>();
+        var lamp = LoadedSceneData.Lights.Single(l => l.Item2.name == "Ceiling lamp").Item1;
+
+        player.transform.position = new Vector3(2, 1, 1.5f);
+        PlayerLoop.Run(2);
+        Assert.True(lamp.enabled);
+        player.transform.position = new Vector3(2, 1, 8);
+        PlayerLoop.Run(2);
+        Assert.False(lamp.enabled);
+    }
+
+    [Fact]
+    public void ABrokenSceneFileIsReportedWithItsLine()
+    {
+        var path = Path.GetTempFileName();
+        File.WriteAllText(path, "{\"scene\": {\n\"objects\": ]\n}}");
+        var log = new List<string>();
+        var scene = MainScene.Create();
+        Debug.Sink = log.Add;
+        try
+        {
+            Assert.True(Program.Await(scene.LocalSceneLoader.LoadScene(path, Folder)));
+        }
+        finally
+        {
+            Debug.Sink = Console.Error.WriteLine;
+        }
+        Assert.Contains(log, l => l.Contains("Scene parse error. Bad character on line 2") && l.EndsWith("\"objects\": ]"));
+    }
+
+    private static MemoryStream Bytes(Action<BinaryWriter> write)
+    {
+        var stream = new MemoryStream();
+        using (var w = new BinaryWriter(stream, Encoding.ASCII, true))
+            write(w);
+        stream.Position = 0;
+        return stream;
+    }
+
+    private static CeramicMeshLoader MeshLoader()
+    {
+        var loader = new GameObject("Loader").AddComponent<CeramicMeshLoader>();
+        loader.Signature = "CMESH";
+        loader.Magic = new byte[] { 1, 2 };
+        return loader;
+    }
+
+    [Fact]
+    public void MeshBlocksAttachToTheLatestMeshAndFaultsAreWrapped()
+    {
+        var loader = MeshLoader();
+        void Block(BinaryWriter w, int attribute, float[] values)
+        {
+            w.Write(new byte[] { 1, 2 });
+            w.Write(attribute); w.Write(12); w.Write(1); w.Write(values.Length * 4);
+            foreach (var v in values) w.Write(v);
+        }
+        var triangle = new float[] { 0, 0, 0, 1, 0, 0, 0, 1, 0 };
+        var meshes = loader.Load(Bytes(w =>
+        {
+            w.Write(Encoding.ASCII.GetBytes("CMESH"));
+            Block(w, (int)MeshAttributes.Vertices, triangle);
+            Block(w, (int)MeshAttributes.Vertices, triangle.Concat(triangle).ToArray());
+            Block(w, (int)MeshAttributes.TexCoords, new float[18]);
+        }));
+        Assert.Equal(new[] { 0, 1 }, meshes.Select(m => m.MaterialIndex));
+        // The file's z up becomes Unity's y up.
+        Assert.Equal(new Vector3(0, 0, 1), meshes[0].Meshes[0].vertices[2]);
+        Assert.Empty(meshes[0].Meshes[0].uv);
+        Assert.Equal(6, meshes[1].Meshes[0].uv.Length);
+
+        var wrongSignature = Assert.Throws<CeramicMeshLoadingException>(() => loader.Load(Bytes(w => w.Write(Encoding.ASCII.GetBytes("OTHER")))));
+        Assert.Contains("Signature not found", wrongSignature.InnerException.Message);
+        var unknown = Assert.Throws<CeramicMeshLoadingException>(() => loader.Load(Bytes(w =>
+        {
+            w.Write(Encoding.ASCII.GetBytes("CMESH"));
+            Block(w, 99, triangle);
+        })));
+        Assert.Contains("Unknown attribute type: 99", unknown.InnerException.Message);
+    }
+
+    [Fact]
+    public void ATruncatedContourFileGivesItsBytePosition()
+    {
+        var loader = new GameObject("Loader").AddComponent<CeramicContourLoader>();
+        var e = Assert.Throws<CeramicContourLoadingException>(() => loader.Load(Bytes(w =>
+        {
+            w.Write(1); w.Write(0); w.Write(2);
+            w.Write(1f); w.Write(2f); w.Write(0f); w.Write(0f);
+            w.Write(3f);
+        })));
+        Assert.Equal(32, e.ByteNumber);
+    }
+
+    [Fact]
+    public void MatricesSwapYAndZOnBothSides()
+    {
+        var json = "[[1,0,0,0],[0,0,1,0],[0,-1,0,0],[2,3,4,1]]";
+        var matrix = Newtonsoft.Json.JsonConvert.DeserializeObject<CeramicMatrix4x4>(json);
+        var unity = matrix.ToUnityMatrix(CoordinateSystemOrientation.ZUpRightHanded);
+        Assert.Equal(new Vector3(2, 4, 3), (Vector3)unity.GetColumn(3));
+        // A quarter turn about the file's x axis stays a quarter turn about Unity's x axis.
+        Assert.Equal(new Vector3(0, 0, -1), unity.MultiplyVector(Vector3.up));
+        var back = CeramicMatrix4x4.FromUnityMatrix4x4(unity);
+        Assert.Equal(JsonDtoText(matrix), JsonDtoText(back));
+    }
+
+    private static string JsonDtoText(object o) => Newtonsoft.Json.JsonConvert.SerializeObject(o).Replace("-0.0", "0.0");
 }

@@ -1,7 +1,7 @@
 /*
  * Reads resources from the local file system for the storage; each method does its work
- * synchronously and wraps the result in an already completed task, and any exception makes it
- * return null instead of a task.
+ * synchronously and wraps the result in an already completed task, and any exception is handed
+ * back in a faulted task.
  */
 using System;
 using System.IO;
@@ -17,9 +17,9 @@ namespace Garlarel.DataManagement
             {
                 return Task.FromResult(File.Exists(path));
             }
-            catch
+            catch (Exception e)
             {
-                return null;
+                return Task.FromException<bool>(e);
             }
         }
 
@@ -29,9 +29,9 @@ namespace Garlarel.DataManagement
             {
                 return Task.FromResult(new FileInfo(path).Length);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-                return null;
+                return Task.FromException<long>(e);
             }
         }
 
@@ -43,9 +43,9 @@ namespace Garlarel.DataManagement
                 // does with its using blocks.
                 return Task.FromResult<Stream>(File.OpenRead(path));
             }
-            catch
+            catch (Exception e)
             {
-                return null;
+                return Task.FromException<Stream>(e);
             }
         }
     }

@@ -36,7 +36,8 @@ namespace Garlarel.SceneManagement.Loading
 
             if (ceramicObj.mesh != null)
             {
-                if (!ObjectsStorage.Meshes.TryGetValue(ceramicObj.mesh, out var multiMesh))
+                // A mesh that failed to load is stored as null and counts as missing.
+                if (!ObjectsStorage.Meshes.TryGetValue(ceramicObj.mesh, out var multiMesh) || multiMesh == null)
                 {
                     Debug.LogError($"Can't find mesh {ceramicObj.mesh}.");
                     // An unknown mesh name makes the method return null instead of a GameObject,

@@ -190,8 +190,10 @@ namespace Garlarel.SceneManagement.Loading
         {
             using (var stream = await dataProvider.GetStreamAsync(scenePath))
             using(var sr = new System.IO.StreamReader(stream))
-            using (var reader = new JsonTextReader(sr))
             {
+                // The text is kept so that a parse error can show the line it failed on.
+                var content = await sr.ReadToEndAsync();
+                using var reader = new JsonTextReader(new System.IO.StringReader(content));
                 try
                 {
                     var document = JObject.Load(reader);
@@ -206,7 +208,7 @@ namespace Garlarel.SceneManagement.Loading
                 catch (JsonReaderException e)
                 {
                     throw new CeramicSceneLoadingException(
-                        $"Scene parse error. Bad character on line {e.LineNumber}, on position {e.LinePosition}.", e, "", e.LineNumber,
+                        $"Scene parse error. Bad character on line {e.LineNumber}, on position {e.LinePosition}.", e, content, e.LineNumber,
                         e.LinePosition);
                 }
             }
@@ -226,6 +228,9 @@ namespace Garlarel.SceneManagement.Loading
             foreach (var ceramicObject in CeramicScene.objects)
             {
                 var obj = ObjectLoader.Load(ceramicObject, CeramicScene.materials);
+                // The loader returns null for an object whose mesh is missing; it is skipped.
+                if (obj == null)
+                    continue;
                 
                 if (ceramicObject.is_teleport_area)
                     obj.AddComponent<TeleportationArea>();
