@@ -24,10 +24,14 @@ public static class Program
                 return LoadOverHttp(args.ElementAtOrDefault(1) ?? "Sample_Room.jscene", args.ElementAtOrDefault(2) ?? "Sample_Room");
             case "walk":
                 return Walk();
+            case "serve":
+                return TcpClientExample.Serve();
+            case "client":
+                return TcpClientExample.Client(args.Skip(1).ToArray());
             case "view-mesh":
                 return ViewMesh(args.ElementAtOrDefault(1) ?? "Sample_Room/table.mesh");
             default:
-                Console.WriteLine("commands: load [jscene] [resource folder] | load-http [jscene] [resource folder] | walk | view-mesh [path under samples]");
+                Console.WriteLine("commands: load [jscene] [resource folder] | load-http [jscene] [resource folder] | walk | view-mesh [path under samples] | serve | client [json command]...");
                 return command == "help" ? 0 : 2;
         }
     }

@@ -146,11 +146,8 @@ namespace Garlarel.Network
 					byte[] bytes = new byte[HeaderSizeInBytes];
 					int headerLength = await ReadFullyAsync(stream, bytes, bytes.Length, _cancellationTokenSource.Token);
 					_endAsyncOperation?.Invoke();
-					// Zero bytes read means nothing arrived, so the loop checks the connection
-					// again. A partial header means the stream ended mid-frame, and the session
-					// ends.
-					if (headerLength == 0)
-						continue;
+					// Zero bytes read means the client closed the connection, and a partial header
+					// means the stream ended mid-frame; either way the session ends.
 					if (headerLength < bytes.Length)
 						break;
 					int packetId = BitConverter.ToInt32(bytes, 0);
@@ -293,11 +290,14 @@ namespace Garlarel.Network
 						_cancellationTokenSource.Cancel();
 						_cancellationTokenSource = new CancellationTokenSource();
 						// The client is closed from the network loop after its next read returns,
-						// and the handler removes itself once it has run.
+						// and the handler removes itself once it has run. It closes the client that
+						// asked, so a session that already ended cannot take a later client with it.
+						var disconnecting = _connectedTcpClient;
 						_endAsyncOperation += () => 
 						{ 
-							_connectedTcpClient.Close();
-							_connectedTcpClient = null;
+							disconnecting?.Close();
+							if (_connectedTcpClient == disconnecting)
+								_connectedTcpClient = null;
 							Debug.Log("Connection closed.");
 							_endAsyncOperation = null;
 						};
