@@ -24,6 +24,8 @@ public static class Program
                 return LoadOverHttp(args.ElementAtOrDefault(1) ?? "Sample_Room.jscene", args.ElementAtOrDefault(2) ?? "Sample_Room");
             case "walk":
                 return Walk();
+            case "windows":
+                return WindowsExample.Run();
             case "serve":
                 return TcpClientExample.Serve();
             case "client":
@@ -31,7 +33,7 @@ public static class Program
             case "view-mesh":
                 return ViewMesh(args.ElementAtOrDefault(1) ?? "Sample_Room/table.mesh");
             default:
-                Console.WriteLine("commands: load [jscene] [resource folder] | load-http [jscene] [resource folder] | walk | view-mesh [path under samples] | serve | client [json command]...");
+                Console.WriteLine("commands: load [jscene] [resource folder] | load-http [jscene] [resource folder] | walk | view-mesh [path under samples] | windows | serve | client [json command]...");
                 return command == "help" ? 0 : 2;
         }
     }

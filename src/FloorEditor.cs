@@ -144,6 +144,8 @@ public class FloorEditor
             foreach (OrientedWall wall in room.Ground.Walls)
             {
                 MeshBuilding.MeshFactory.Surface.UpdateMesh(wall.Surface, out mesh);
+                // The windows on a rebuilt wall face follow its new outline.
+                WindowsChanging.SurfaceWindowsChanger.Change(wall.Surface);
             }
             if (!room.Ground.Clockwise)
             {

@@ -43,8 +43,10 @@ namespace Garlarel.RoomBuilderModule
     public static class WallNeedAngleSetter
     {
         /// <summary>
-        /// Moves the corner of the edited wall to the new position. Every other wall on that corner
-        /// that is locked is moved along whole, so its angle and length stay; unlocked ones stretch.
+        /// Moves the corner of the edited wall to the new position, and every other wall on that
+        /// corner keeps its angle: its far corner moves by the part of the shift across it, so it
+        /// only grows or shrinks along its own line. A locked wall keeps its length too, so its far
+        /// corner moves by the whole shift.
         /// </summary>
         public static void RestoreAngles(Wall wall, WallCorner corner, Vector3 newPosition, Floor floor, Dictionary<Wall, bool> locks)
         {
@@ -52,10 +54,10 @@ namespace Garlarel.RoomBuilderModule
             corner.Position = newPosition;
             foreach (var other in corner.Walls.Where(w => w != wall).ToList())
             {
-                if (!locks.TryGetValue(other, out var locked) || !locked)
-                    continue;
                 var far = other.StartCorner == corner ? other.EndCorner : other.StartCorner;
-                far.Position += delta;
+                var along = (far.Position - (corner.Position - delta)).normalized;
+                locks.TryGetValue(other, out var locked);
+                far.Position += locked ? delta : delta - Vector3.Project(delta, along);
             }
         }
     }
