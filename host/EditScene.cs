@@ -31,6 +31,10 @@ public class EditScene
         scene.CameraModeHandler = new GameObject("Camera Mode").AddComponent<CameraModeHandler>();
         scene.CameraModeHandler.EditCamera = scene.Camera;
         scene.CameraModeHandler.Observer = new GameObject("Observer");
+        var eyes = new GameObject("Observer Camera") { tag = "MainCamera" };
+        eyes.AddComponent<Camera>();
+        eyes.transform.SetParent(scene.CameraModeHandler.Observer.transform, false);
+        eyes.transform.localPosition = new Vector3(0, 1.7f, 0);
         scene.CameraModeHandler.Observer.SetActive(false);
         // The ground the camera pans over.
         var ground = new GameObject("Ground").AddComponent<BoxCollider>();

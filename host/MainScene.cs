@@ -52,9 +52,11 @@ public class MainScene
     public static MainScene Create()
     {
         PlayerLoop.Install();
-        // A new scene starts from an empty world, as loading a Unity scene does.
+        // A new scene starts from an empty world, as loading a Unity scene does, and with no floor
+        // editor of an earlier run still listening for windows, as after entering play mode.
         foreach (var root in UnityEngine.SceneManagement.SceneManager.GetRootGameObjects())
             Object.DestroyImmediate(root);
+        typeof(CeramicSceneLoader).GetField(nameof(CeramicSceneLoader.WindowsLoaded), BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         var scene = new MainScene { Settings = new Settings { PresetPool = BuiltinPresets() } };
         SettingsProvider.Settings = scene.Settings;
 

@@ -24,6 +24,9 @@ public static class Program
                 return LoadOverHttp(args.ElementAtOrDefault(1) ?? "Sample_Room.jscene", args.ElementAtOrDefault(2) ?? "Sample_Room");
             case "walk":
                 return Walk();
+            case "builder":
+                new BuilderExample(Console.Out).Run(File.ReadAllLines(args[1]));
+                return 0;
             case "windows":
                 return WindowsExample.Run();
             case "serve":
@@ -33,7 +36,7 @@ public static class Program
             case "view-mesh":
                 return ViewMesh(args.ElementAtOrDefault(1) ?? "Sample_Room/table.mesh");
             default:
-                Console.WriteLine("commands: load [jscene] [resource folder] | load-http [jscene] [resource folder] | walk | view-mesh [path under samples] | windows | serve | client [json command]...");
+                Console.WriteLine("commands: load [jscene] [resource folder] | load-http [jscene] [resource folder] | walk | view-mesh [path under samples] | builder steps-file | windows | serve | client [json command]...");
                 return command == "help" ? 0 : 2;
         }
     }

@@ -1,6 +1,6 @@
 /*
- * Runs the base cursor step and returns its hit point; the mouse drawing loop calls it once per
- * frame.
+ * Runs the base cursor step, reports its hit point to the preview wall through OnPositionUpdated
+ * and returns it; the mouse drawing loop calls it once per frame.
  */
 using UnityEngine;
 
@@ -16,6 +16,7 @@ public class PreviewWallCommand : MouseCursorCommand
     public Vector3 Execute()
     {
         base.Execute();
+        OnPositionUpdated?.Invoke(HitPoint);
         return HitPoint;
     }
 }

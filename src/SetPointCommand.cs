@@ -15,6 +15,7 @@ public class SetPointCommand : MouseCursorCommand
     public Vector3 Execute()
     {
         base.Execute();
+        ExecuteWithParam(HitPoint);
         return HitPoint;
     }
 

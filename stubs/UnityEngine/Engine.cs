@@ -20,7 +20,7 @@ namespace UnityEngine
     {
         None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
         Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, Z = 122, Delete = 127,
+        A = 97, E = 101, Q = 113, Z = 122, Delete = 127,
         UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
         LeftShift = 304, LeftControl = 306,
         Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4

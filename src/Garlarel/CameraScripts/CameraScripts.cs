@@ -78,6 +78,29 @@ namespace Garlarel.CameraScripts
             transform.RotateAround(RotationCenter, Vector3.up, degrees);
         }
     }
+
+    /// <summary>
+    /// Turns the camera by Degrees on every frame its key is held.
+    /// </summary>
+    public class RotateAroundCommand : AbstractCommand
+    {
+        public float Degrees;
+        private readonly RotateAroundCamera _camera;
+
+        public RotateAroundCommand(RotateAroundCamera camera, float degrees, KeyCode key)
+        {
+            _camera = camera;
+            Degrees = degrees;
+            KeyCode = key;
+            CommandType = CommandType.Continuous;
+        }
+
+        public override void Execute()
+        {
+            _camera.Rotate(Degrees);
+            base.Execute();
+        }
+    }
 }
 
 namespace CameraScripts

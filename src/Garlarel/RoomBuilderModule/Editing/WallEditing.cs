@@ -63,15 +63,18 @@ namespace Garlarel.RoomBuilderModule
     }
 
     /// <summary>
-    /// Size labels of the floor being edited: each wall's length and each room's area. A size typed
-    /// for a wall is handed on through SizeChanged.
+    /// Size labels of the floor being edited: each room's area, and for each wall a canvas label
+    /// with its length in a field and toggles for which ends move and for the lock. A size typed
+    /// for a wall is handed on through SizeChanged; the toggles set the wall's change method and
+    /// lock.
     /// </summary>
     public class CanvasSizesManager
     {
         public event EventHandler<HandledSizeChanged> SizeChanged;
+        public event EventHandler<LiveCanvasModule.HandledWallMethodChanged> WallMethodChanged;
         public List<Vector3> Points = new List<Vector3>();
         public float Height;
-        public Dictionary<Wall, string> WallLabels = new Dictionary<Wall, string>();
+        public Dictionary<Wall, CanvasWall> WallLabels = new Dictionary<Wall, CanvasWall>();
         public Dictionary<Room, string> RoomLabels = new Dictionary<Room, string>();
 
         public void SetPoints(List<Vector3> points, float height)
@@ -84,7 +87,48 @@ namespace Garlarel.RoomBuilderModule
 
         public void UpdateWallDisplaying(Wall wall)
         {
-            WallLabels[wall] = Vector3.Distance(wall.StartCorner.Position, wall.EndCorner.Position).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+            if (!WallLabels.TryGetValue(wall, out var label))
+                WallLabels[wall] = label = CreateLabel(wall);
+            label.AIFH.Field.SetTextWithoutNotify(Vector3.Distance(wall.StartCorner.Position, wall.EndCorner.Position).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
+        }
+
+        private CanvasWall CreateLabel(Wall wall)
+        {
+            var go = new GameObject("Size label", typeof(RectTransform));
+            var label = new CanvasWall(wall) { Rect = go.GetComponent<RectTransform>() };
+            var handler = go.AddComponent<ArrowInputFieldHandler>();
+            handler.Field = go.AddComponent<UnityEngine.UI.InputField>();
+            handler.Wall = wall;
+            handler.SizesManager = this;
+            UnityEngine.UI.Toggle Toggle(string name, bool on)
+            {
+                var toggle = new GameObject(name).AddComponent<UnityEngine.UI.Toggle>();
+                toggle.transform.SetParent(go.transform, false);
+                toggle.isOn = on;
+                return toggle;
+            }
+            var left = Toggle("Left", true);
+            var right = Toggle("Right", true);
+            void MethodToggled(bool _) => ChangeMethod(new LiveCanvasModule.CanvasDrawing.RawWallMethodChanged(left, right, label.Rect));
+            left.onValueChanged.AddListener(MethodToggled);
+            right.onValueChanged.AddListener(MethodToggled);
+            Toggle("Lock", false).onValueChanged.AddListener(locked => WallLockedDictionary.Locks[wall] = locked);
+            go.AddComponent<SizeDrawing.Inputs.StaticInputs.StaticField>();
+            go.AddComponent<SizeDrawRelativeControl>().RelativeToggle = Toggle("Relative", false);
+            return label;
+        }
+
+        /// <summary>
+        /// Finds the wall whose label sent the toggles and gives it the method they ask for.
+        /// </summary>
+        public void ChangeMethod(LiveCanvasModule.CanvasDrawing.RawWallMethodChanged raw)
+        {
+            var label = WallLabels.Values.FirstOrDefault(l => l.Rect == raw.Rect);
+            if (label == null)
+                return;
+            var handled = new LiveCanvasModule.HandledWallMethodChanged(label.Source, raw.Method);
+            WallMethodDictionary.Methods[handled.Wall] = handled.Method;
+            WallMethodChanged?.Invoke(this, handled);
         }
 
         public void UpdateRoomDisplaying(Room room)
@@ -125,10 +169,17 @@ namespace Garlarel
             Field.onEndEdit.AddListener(OnEndEdit);
         }
 
+        /// <summary>
+        /// A relative field adds the typed size to the wall's length.
+        /// </summary>
         private void OnEndEdit(string text)
         {
-            if (float.TryParse(text.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var size))
-                SizesManager.ChangeSize(Wall, size);
+            if (!float.TryParse(text.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var size))
+                return;
+            var staticField = GetComponent<SizeDrawing.Inputs.StaticInputs.StaticField>();
+            if (staticField != null && staticField.Relative)
+                size += Vector3.Distance(Wall.StartCorner.Position, Wall.EndCorner.Position);
+            SizesManager.ChangeSize(Wall, size);
         }
     }
 

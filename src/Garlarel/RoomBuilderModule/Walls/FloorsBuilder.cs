@@ -1,8 +1,9 @@
 /*
- * Draws walls on the current floor. StartBuilding opens a chain; each SetPoint adds a corner,
- * reusing a corner closer than SnapDistance, and joins it to the previous one with a wall. A point
- * that lands on an existing corner closes a contour, so the rooms are found again. The preview wall
- * follows the cursor from the last corner while a chain is open.
+ * Draws walls on the current floor. StartBuilding opens a chain, or keeps the open one; each
+ * SetPoint adds a corner, reusing a corner closer than SnapDistance, and joins it to the previous
+ * one with a wall. A point that lands on an existing corner closes a contour, so the rooms are
+ * found again, and so does removing a corner. The preview wall follows the cursor from the last
+ * corner while a chain is open.
  */
 using Garlarel.RoomBuilderModule;
 using UnityEngine;
@@ -26,6 +27,27 @@ namespace Garlarel
         {
             _building = building;
             PreviewWallCommand.OnPositionUpdated += UpdatePreview;
+            CornerRemover.WallRemoved += wall => _roomsChanged = true;
+            FloorMeshBuilder.OnPreviewWallUpdated += wall => PreviewWall = wall;
+        }
+
+        private bool _roomsChanged;
+
+        public void RemoveCorner(WallCorner corner)
+        {
+            var floor = CurrentFloor;
+            CornerRemover.Remove(corner, floor);
+            if (_roomsChanged)
+                UpdateRooms(floor);
+            _roomsChanged = false;
+        }
+
+        private void UpdateRooms(Floor floor)
+        {
+            floor.UpdateRooms();
+            _meshBuilder.BuildRooms(floor);
+            foreach (var room in floor.Rooms)
+                room.Ground.UpdateWallHiding();
         }
 
         public Floor CurrentFloor
@@ -40,6 +62,8 @@ namespace Garlarel
 
         public void StartBuilding()
         {
+            if (IsBuilding)
+                return;
             IsBuilding = true;
             _last = null;
         }
@@ -53,6 +77,7 @@ namespace Garlarel
             var closes = corner != null && _last != null;
             corner ??= new WallCorner(point);
             floor.CornerCollection.Add(corner);
+            MeshBuilding.MeshFactory.Corner.UpdateMesh(corner, out _);
             if (_last != null && _last != corner)
             {
                 var wall = new Wall(_last, corner, WallThicknessSetter.LeftThickness, WallThicknessSetter.RightThickness, floor);
@@ -61,10 +86,7 @@ namespace Garlarel
                 floor.Walls.Add(wall);
                 _meshBuilder.BuildWalls(floor);
                 if (closes)
-                {
-                    floor.UpdateRooms();
-                    _meshBuilder.BuildRooms(floor);
-                }
+                    UpdateRooms(floor);
             }
             _last = corner;
         }
