@@ -49,13 +49,16 @@ public class MainScene
         };
     }
 
-    public static MainScene Create()
+    /// <summary>A fresh scene starts an empty world and runs its first frame; otherwise the scene is
+    /// being switched to, inside a frame, and keeps the objects kept across loads.</summary>
+    public static MainScene Create(bool fresh = true)
     {
         PlayerLoop.Install();
+        if (fresh)
         // A new scene starts from an empty world, as loading a Unity scene does, and with no floor
         // editor of an earlier run still listening for windows, as after entering play mode.
-        foreach (var root in UnityEngine.SceneManagement.SceneManager.GetRootGameObjects())
-            Object.DestroyImmediate(root);
+            foreach (var root in UnityEngine.SceneManagement.SceneManager.GetRootGameObjects())
+                Object.DestroyImmediate(root);
         typeof(CeramicSceneLoader).GetField(nameof(CeramicSceneLoader.WindowsLoaded), BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         var scene = new MainScene { Settings = new Settings { PresetPool = BuiltinPresets() } };
         SettingsProvider.Settings = scene.Settings;
@@ -111,7 +114,8 @@ public class MainScene
         Inspect(scene.LocalSceneLoader, "_sceneLoader", scene.SceneLoader);
 
         // The first frame runs every Start, as entering play mode would.
-        PlayerLoop.Step();
+        if (fresh)
+            PlayerLoop.Step();
         return scene;
     }
 }

@@ -15,6 +15,9 @@ public static class Program
     public static int Main(string[] args)
     {
         var command = args.FirstOrDefault() ?? "help";
+        // SceneInfoHolder reads these arguments itself, as the built program does.
+        if (command == "--menu" || (args.Length == 1 && command.EndsWith(".jscene")))
+            return MenuExample.Run();
         switch (command)
         {
             case "load":
@@ -36,7 +39,7 @@ public static class Program
             case "view-mesh":
                 return ViewMesh(args.ElementAtOrDefault(1) ?? "Sample_Room/table.mesh");
             default:
-                Console.WriteLine("commands: load [jscene] [resource folder] | load-http [jscene] [resource folder] | walk | view-mesh [path under samples] | builder steps-file | windows | serve | client [json command]...");
+                Console.WriteLine("commands: --menu FOLDER | SCENE.jscene | load [jscene] [resource folder] | load-http [jscene] [resource folder] | walk | view-mesh [path under samples] | builder steps-file | windows | serve | client [json command]...");
                 return command == "help" ? 0 : 2;
         }
     }

@@ -66,6 +66,17 @@ namespace UnityEngine
         internal readonly List<Component> Components = new List<Component>();
         internal bool KeepOnLoad;
         private bool _active = true;
+        private bool _asset;
+
+        /// <summary>
+        /// Host side: makes this object a prefab asset, outside every scene, that Instantiate copies.
+        /// </summary>
+        public GameObject AsPrefab()
+        {
+            _asset = true;
+            foreach (var d in Descendants()) { d._asset = true; All.Remove(d); }
+            return this;
+        }
 
         public Transform transform { get; private set; }
         public GameObject gameObject => this;
@@ -83,7 +94,7 @@ namespace UnityEngine
         }
 
         public bool activeSelf => _active;
-        public bool activeInHierarchy => _active && !Destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => _active && !_asset && !Destroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public bool CompareTag(string t) => tag == t;
 
         public void SetActive(bool value)
