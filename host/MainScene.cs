@@ -76,6 +76,14 @@ public class MainScene
         scene.CameraModeHandler.EditCamera = scene.Camera;
         scene.CameraModeHandler.Observer = scene.Observer;
 
+        // Picks the preset pool of the active render pipeline each frame.
+        var chooser = new GameObject("Preset Pool").AddComponent<Garlarel.Core.PresetPoolChooser>();
+        chooser.Builtin = scene.Settings.PresetPool;
+        chooser.Universal = BuiltinPresets();
+        chooser.Universal.Name = "Universal";
+        chooser.HighDefenition = BuiltinPresets();
+        chooser.HighDefenition.Name = "HighDefinition";
+
         var loaders = new GameObject("Scene Loading");
         var storage = loaders.AddComponent<CeramicObjectsStorage>();
         storage.Settings = scene.Settings;

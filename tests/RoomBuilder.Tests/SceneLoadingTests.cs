@@ -177,3 +177,25 @@ public class SceneLoadingTests
 
     private static string JsonDtoText(object o) => Newtonsoft.Json.JsonConvert.SerializeObject(o).Replace("-0.0", "0.0");
 }
+
+public class PresetPoolTests
+{
+    [Fact]
+    public void ThePresetPoolFollowsTheRenderPipeline()
+    {
+        var scene = MainScene.Create();
+        try
+        {
+            UnityEngine.Rendering.GraphicsSettings.renderPipelineAsset = new UnityEngine.Rendering.HighDefinition.HDRenderPipelineAsset();
+            PlayerLoop.Step();
+            Assert.Equal("HighDefinition", scene.Settings.PresetPool.Name);
+            UnityEngine.Rendering.GraphicsSettings.renderPipelineAsset = null;
+            PlayerLoop.Step();
+            Assert.Equal("Builtin", scene.Settings.PresetPool.Name);
+        }
+        finally
+        {
+            UnityEngine.Rendering.GraphicsSettings.renderPipelineAsset = null;
+        }
+    }
+}
