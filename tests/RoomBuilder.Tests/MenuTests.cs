@@ -20,10 +20,10 @@ public class MenuTests
             start.ArgumentList.Add(a);
         start.Environment["HOST_TCP_PORT"] = "8815";
         using var process = Process.Start(start);
-        process.StandardError.ReadToEndAsync();
+        var log = process.StandardError.ReadToEndAsync();
         var output = process.StandardOutput.ReadToEnd();
         process.WaitForExit();
-        return output;
+        return output + log.Result;
     }
 
     [Fact]
@@ -35,6 +35,8 @@ public class MenuTests
         Assert.Contains("Previews, second pass: 0 made, 2 reused", output);
         Assert.Contains("Pointing at Grey Kitchen: picked Grey Kitchen", output);
         Assert.Contains("Loaded Grey_Kitchen.jscene", output);
+        Assert.Contains("Scene building finished", output);
+        Assert.DoesNotContain("Exception", output);
         Assert.Contains("Room floor 38700BEE", output);
     }
 
