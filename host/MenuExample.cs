@@ -87,16 +87,27 @@ public static class MenuExample
         PlayerLoop.Step();
     }
 
-    public static int Run()
+    public static int Run(string[] args)
     {
+        var pick = args.Length == 4 && args[2] == "--pick" ? args[3] : null;
         PlayerLoop.Install();
         LayerMask.Names[8] = "Preview";
         InputDevices.Connected.Clear();
         InputDevices.Connected.Add(Left);
         InputDevices.Connected.Add(Right);
         SceneManager.Scenes["Menu"] = BuildMenu;
-        SceneManager.Scenes["MainScene"] = () => TcpClientExample.StartServer(MainScene.Create(false), TcpClientExample.Port);
         BuildMenu();
+        if (pick != null)
+        {
+            // SceneInfoHolder takes only "--menu FOLDER"; with more arguments it opens the main
+            // scene (still empty here), where the primary button returns to the SceneFolder menu.
+            SceneInfoHolder.Instance.SceneFolder = Path.GetFullPath(args[1]);
+            PlayerLoop.Step();
+            Right.Set(CommonUsages.primaryButton, true);
+            PlayerLoop.Step();
+            Right.Set(CommonUsages.primaryButton, false);
+        }
+        SceneManager.Scenes["MainScene"] = () => TcpClientExample.StartServer(MainScene.Create(false), TcpClientExample.Port);
         PlayerLoop.Step();
         if (SceneManager.ActiveScene == "MainScene")
             return AwaitScene();
@@ -132,7 +143,12 @@ public static class MenuExample
         var menu = GameObject.Find("Menu").transform;
         Console.WriteLine($"Right stick sideways: player at {Report.V(player.position)}, menu turned {Report.F(menu.eulerAngles.y)} degrees");
 
-        var target = items[items.Count - 1];
+        var target = pick == null ? items[items.Count - 1] : items.FirstOrDefault(i => i.name == pick);
+        if (target == null)
+        {
+            Console.WriteLine($"No scene named \"{pick}\" in the menu: nothing picked.");
+            return 1;
+        }
         var controller = GameObject.Find("Right Controller").transform;
         controller.LookAt(target.transform.position);
         PlayerLoop.Step();

@@ -17,7 +17,7 @@ public static class Program
         var command = args.FirstOrDefault() ?? "help";
         // SceneInfoHolder reads these arguments itself, as the built program does.
         if (command == "--menu" || (args.Length == 1 && command.EndsWith(".jscene")))
-            return MenuExample.Run();
+            return MenuExample.Run(args);
         switch (command)
         {
             case "load":
@@ -31,7 +31,7 @@ public static class Program
                 new BuilderExample(Console.Out).Run(File.ReadAllLines(args[1]));
                 return 0;
             case "windows":
-                return WindowsExample.Run();
+                return WindowsExample.Run(args.Skip(1).ToArray());
             case "serve":
                 return TcpClientExample.Serve();
             case "client":
@@ -39,7 +39,7 @@ public static class Program
             case "view-mesh":
                 return ViewMesh(args.ElementAtOrDefault(1) ?? "Sample_Room/table.mesh");
             default:
-                Console.WriteLine("commands: --menu FOLDER | SCENE.jscene | load [jscene] [resource folder] | load-http [jscene] [resource folder] | walk | view-mesh [path under samples] | builder steps-file | windows | serve | client [json command]...");
+                Console.WriteLine("commands: --menu FOLDER [--pick NAME] | SCENE.jscene | load [jscene] [resource folder] | load-http [jscene] [resource folder] | walk | view-mesh [path under samples] | builder steps-file | windows [east size] [south size] [east method] | serve | client [json command]...");
                 return command == "help" ? 0 : 2;
         }
     }

@@ -3,6 +3,7 @@
 // SurfaceWindowsChanger. Prints every window's points before and after.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using Garlarel;
 using Garlarel.RoomBuilderModule;
@@ -56,21 +57,36 @@ public static class WindowsExample
             Console.WriteLine($"  {name}: {EditScene.Points(window)}");
     }
 
-    public static int Run()
+    public static int Run(string[] args)
     {
+        float eastSize = 3.5f, southSize = 5;
+        var eastMethod = WallChangeMethod.ChangeLeft;
+        if (args.Length > 0 && !float.TryParse(args[0], NumberStyles.Float, CultureInfo.InvariantCulture, out eastSize))
+            return Invalid("EAST_SIZE", args[0]);
+        if (args.Length > 1 && !float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out southSize))
+            return Invalid("SOUTH_SIZE", args[1]);
+        if (args.Length > 2 && !(Enum.TryParse(args[2], out eastMethod) && Enum.IsDefined(eastMethod)))
+            return Invalid("EAST_METHOD", args[2]);
+
         var floor = Build();
         Console.WriteLine("Before:");
         Console.WriteLine(EditScene.Walls(floor));
         Print();
 
-        // The east wall grows from 3 to 3.5 at its far end, then the south wall from 4 to 5
-        // keeping its middle.
-        WallMethodDictionary.Methods[floor.Walls[1]] = WallChangeMethod.ChangeLeft;
-        Editor.CanvasSizesManager.ChangeSize(floor.Walls[1], 3.5f);
-        Editor.CanvasSizesManager.ChangeSize(floor.Walls[0], 5);
+        // The east wall is resized from 3 by its method (by default to 3.5 at its far end), then
+        // the south wall from 4 keeping its middle (by default to 5).
+        WallMethodDictionary.Methods[floor.Walls[1]] = eastMethod;
+        Editor.CanvasSizesManager.ChangeSize(floor.Walls[1], eastSize);
+        Editor.CanvasSizesManager.ChangeSize(floor.Walls[0], southSize);
         Console.WriteLine("After:");
         Console.WriteLine(EditScene.Walls(floor));
         Print();
         return 0;
+    }
+
+    private static int Invalid(string name, string value)
+    {
+        Console.WriteLine($"{name}: \"{value}\" is not valid");
+        return 2;
     }
 }
