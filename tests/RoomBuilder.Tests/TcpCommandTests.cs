@@ -80,4 +80,18 @@ public class TcpCommandTests
         Assert.Contains("Message is bigger than MaxDataSize: ", replies[0]);
         Assert.Equal("closed", replies[1]);
     }
+
+    [Fact]
+    public void TheMainSceneOpenedAgainServesOnTheSamePort()
+    {
+        // Going back to the menu destroys the handler; the next main scene listens on its port.
+        var first = TcpClientExample.StartServer(MainScene.Create(), 8815);
+        PlayerLoop.Step();
+        UnityEngine.Object.Destroy(first.gameObject);
+        PlayerLoop.Step();
+        Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", 8815));
+        TcpClientExample.StartServer(MainScene.Create(), 8815);
+        PlayerLoop.Step();
+        Assert.Contains("Server sends hello", RunClient(8815, stream => TcpClientExample.Receive(stream).ToString()));
+    }
 }

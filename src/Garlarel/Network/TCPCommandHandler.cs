@@ -80,12 +80,13 @@ namespace Garlarel.Network
 		}
 		
 		/// <summary>
-		/// A fresh token source replaces the cancelled one, so later reads and writes are not
-		/// cancelled at once.
+		/// Stopping the listener ends a wait for clients and frees the port. A fresh token source
+		/// replaces the cancelled one, so later reads and writes are not cancelled at once.
 		/// </summary>
 		public void Stop()
 		{
 			_isRunning = false;
+			_tcpListener?.Stop();
 			_cancellationTokenSource.Cancel();
 			_cancellationTokenSource = new CancellationTokenSource();
 		}
