@@ -80,22 +80,32 @@ public class SceneLoadingTests
     }
 
     [Fact]
-    public void ABrokenSceneFileIsReportedWithItsLine()
+    public void ABrokenSceneFileIsReportedWithItsLineAndTheNextSceneStillLoads()
     {
         var path = Path.GetTempFileName();
         File.WriteAllText(path, "{\"scene\": {\n\"objects\": ]\n}}");
         var log = new List<string>();
         var scene = MainScene.Create();
+        // Both loads share one loader, the way the load_scene command runs it.
+        bool Load(string jscene)
+        {
+            scene.SceneLoader.PathToJson = jscene;
+            scene.SceneLoader.PathToResourcesFolder = Folder;
+            return Program.Await(scene.SceneLoader.RunAsync(new DiskDataProvider()));
+        }
         Debug.Sink = log.Add;
         try
         {
-            Assert.True(Program.Await(scene.LocalSceneLoader.LoadScene(path, Folder)));
+            Assert.True(Load(path));
         }
         finally
         {
             Debug.Sink = Console.Error.WriteLine;
         }
         Assert.Contains(log, l => l.Contains("Scene parse error. Bad character on line 2") && l.EndsWith("\"objects\": ]"));
+
+        Assert.True(Load(Jscene));
+        Assert.NotNull(GameObject.Find("Table meshPart"));
     }
 
     private static MemoryStream Bytes(Action<BinaryWriter> write)

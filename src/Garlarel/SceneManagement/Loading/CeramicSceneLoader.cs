@@ -104,6 +104,7 @@ namespace Garlarel.SceneManagement.Loading
             }
             catch (CeramicSceneLoadingException e)
             {
+                IsLoading = false;
                 // LineNumber is 1-based while the split array is 0-based, hence the minus one.
                 var line = e.SceneContent.Split('\n')[e.LineNumber - 1];
                 Debug.LogError($"{e.Message}:\n{line}", gameObject);
