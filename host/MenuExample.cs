@@ -40,7 +40,7 @@ public static class MenuExample
 
     public static void BuildMenu(bool holder)
     {
-        if (holder && SceneInfoHolder.Instance == null)
+        if (holder)
             new GameObject("Scene Info").AddComponent<SceneInfoHolder>();
         new GameObject("VR Input").AddComponent<VRInput>();
 

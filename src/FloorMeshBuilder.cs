@@ -32,6 +32,9 @@ public class FloorMeshBuilder
                     MeshBuilding.MeshFactory.Surface.UpdateMesh(wall.Surface, out mesh);
                 }
 
+                // The factory's static flags may still hold the floor editor's ceiling state.
+                MeshBuilding.MeshFactory.RoomContour.IsCeiling = false;
+                MeshBuilding.MeshFactory.RoomContour.AddHeight = 0;
                 MeshBuilding.MeshFactory.RoomContour.UpdateMesh(room.Ground, out mesh);
             }
         }
@@ -43,7 +46,7 @@ public class FloorMeshBuilder
         // thickness settings.
         if (oldWall != null && oldWall.Mesh != null)
             MonoBehaviour.Destroy(oldWall.Mesh.gameObject);
-        var previewWall = new Wall(start, end, WallThicknessSetter.LeftThickness, WallThicknessSetter.RightThickness, oldWall.Floor);
+        var previewWall = new Wall(start, end, WallThicknessSetter.LeftThickness, WallThicknessSetter.RightThickness, oldWall?.Floor);
         Mesh mesh;
         Wall2D.UpdateMesh(previewWall, out mesh);
         previewWall.Mesh.gameObject.name = "PREVIEW";

@@ -1,33 +1,34 @@
 /*
- * Shows one left-side panel at a time. A panel not yet in the list is instantiated under this
- * object and recorded, the previously held panel is hidden, and a new holder is taken from the
- * list. Awake must run before SetLeftPanel, because it creates the list and sets the instance.
+ * Shows one left-side panel at a time. A panel prefab not yet shown is instantiated under this
+ * object and its copy recorded, the previously held panel is hidden, and the prefab's copy becomes
+ * the shown holder. Awake must run before SetLeftPanel, because it creates the table and sets the
+ * instance.
  */
 using System.Collections.Generic;
 using UnityEngine;
 
 public class LeftPanelHandler : MonoBehaviour
 {
-    private static List<GameObject> Panels;
+    private static Dictionary<GameObject, GameObject> Panels;
     private static GameObject LeftPanelHolder;
 
     private static LeftPanelHandler Instance;
 
     private void Awake()
     {
-        Panels = new List<GameObject>();
+        Panels = new Dictionary<GameObject, GameObject>();
         Instance = this;
     }
 
     public static void SetLeftPanel(GameObject newPanel)
     {
-        if (!Panels.Contains(newPanel))
+        if (!Panels.TryGetValue(newPanel, out var panel))
         {
-            newPanel = Instantiate(newPanel);
-            Panels.Add(newPanel);
-            newPanel.transform.SetParent(Instance.transform);
+            panel = Instantiate(newPanel);
+            Panels.Add(newPanel, panel);
+            panel.transform.SetParent(Instance.transform);
             
-            var rect = newPanel.GetComponent<RectTransform>();
+            var rect = panel.GetComponent<RectTransform>();
             // Zero size delta and anchored position make the copy match its anchors inside the
             // parent.
             rect.sizeDelta = Vector2.zero;
@@ -39,6 +40,7 @@ public class LeftPanelHandler : MonoBehaviour
             LeftPanelHolder.SetActive(false);
         }
 
-        LeftPanelHolder = CommonTools.GetFirstOrDefault(newPanel, Panels);
+        LeftPanelHolder = panel;
+        LeftPanelHolder.SetActive(true);
     }
 }

@@ -35,6 +35,11 @@ public class LineButton : UiButton
         SizeDrawing.CoordinateField.OnFieldSelected += FieldSelected;
     }
 
+    private void OnDestroy()
+    {
+        SizeDrawing.CoordinateField.OnFieldSelected -= FieldSelected;
+    }
+
     private void FieldSelected(SizeDrawing.CoordinateFieldType obj)
     {
         if (_buildCoroutine != null)

@@ -53,7 +53,10 @@ public class MouseCursorCommand : AbstractCommand
         var mousePos = (Vector2) Input.mousePosition;
         var mouseRay = Camera.main.ScreenPointToRay(mousePos);
         
-        SceneLoader.LoadedBuilding.Plane.Raycast(mouseRay, out var hitDistance);
+        // A ray that misses the building plane, or meets it behind the camera, leaves the last
+        // hit point in place.
+        if (!SceneLoader.LoadedBuilding.Plane.Raycast(mouseRay, out var hitDistance))
+            return;
         // The hit point is the ray origin plus its direction times the distance that Raycast wrote
         // out.
         var hitPoint = mouseRay.origin + mouseRay.direction * hitDistance;

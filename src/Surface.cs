@@ -40,7 +40,7 @@ public class Surface : BlackWindowHolder, IGuidHolder
         Visible = true;
         Type = CeramicSurfaceType.Face;
         Boxes = new List<Box>();
-        // The static event keeps a reference to each surface.
+        // The static event keeps a reference to each surface until its mesh object is destroyed.
         BuildModeToggle.OnSurfacesVisionChange += VisionChange;
     }
 
@@ -74,6 +74,12 @@ public class Surface : BlackWindowHolder, IGuidHolder
 
     void VisionChange(bool value)
     {
+        // A surface whose mesh object was destroyed is discarded and stops listening.
+        if (Mesh is not null && Mesh == null)
+        {
+            BuildModeToggle.OnSurfacesVisionChange -= VisionChange;
+            return;
+        }
         if (!this.IsFloor)
             if (Mesh != null)
                 Mesh.gameObject.SetActive(value);

@@ -1,8 +1,8 @@
 // Stand-in for Unity's player loop: Unity is the host engine and is not rebuilt. A host program
 // (the example under host/) creates GameObjects, adds the project's components and calls
-// PlayerLoop.Step once a frame: posted async continuations, Start, physics (rigidbody velocity and
-// trigger enter/stay/exit by bounds), Update, coroutines, LateUpdate, end-of-frame destruction and
-// scene switches. Messages are found by name through reflection, as Unity does.
+// PlayerLoop.Step once a frame: posted async continuations, Start (not on objects already being
+// destroyed), physics (rigidbody velocity and trigger enter/stay/exit by bounds), Update,
+// coroutines, LateUpdate, end-of-frame destruction and scene switches. Messages are found by name through reflection, as Unity does.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -174,7 +174,7 @@ namespace UnityEngine
             Time.Advance();
             RunPosted();
             foreach (var mb in Live())
-                if (Awoken.Contains(mb) && Started.Add(mb)) CallMessage(mb, "Start");
+                if (Awoken.Contains(mb) && !ToDestroy.Contains(mb.gameObject) && Started.Add(mb)) CallMessage(mb, "Start");
             Physics.Step(Time.deltaTime, Touching);
             foreach (var mb in Live()) if (Started.Contains(mb)) CallMessage(mb, "Update");
             FrameCount++;

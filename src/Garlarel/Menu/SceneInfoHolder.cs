@@ -35,6 +35,14 @@ namespace Garlarel.Menu
 
         private void Awake()
         {
+            // The Menu scene holds a holder of its own; once one is kept across loads, the
+            // scene's copy is dropped, so only one polls the controllers.
+            if (Instance != null && Instance != this)
+            {
+                Destroy(gameObject);
+                return;
+            }
+
             InfoHolded = false;
 
             DontDestroyOnLoad(gameObject);

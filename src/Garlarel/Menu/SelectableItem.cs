@@ -20,7 +20,7 @@ namespace Garlarel.Menu
         {
             // Both positions are captured once at Start. Any later move of the parent is undone
             // the next time selection changes.
-            _activePos = Parent.transform.localPosition + Parent.transform.forward * _forwardIndent;
+            _activePos = Parent.transform.localPosition + Parent.transform.localRotation * Vector3.forward * _forwardIndent;
             _inactivePos = Parent.transform.localPosition;
         }
 

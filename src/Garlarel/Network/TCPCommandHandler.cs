@@ -234,8 +234,8 @@ namespace Garlarel.Network
 
 		/// <summary>
 		/// Writes the packet id, the payload length as a long, and the JSON body, matching the
-		/// incoming framing. Returns false when no client is connected, the stream cannot be
-		/// written, or an exception is logged.
+		/// incoming framing, one after another. Returns false when no client is connected, the
+		/// stream cannot be written, or an exception is logged.
 		/// </summary>
 		public bool SendData(BasePacket packet, int packetID)
 		{
@@ -250,10 +250,10 @@ namespace Garlarel.Network
 					var responseJson = JsonConvert.SerializeObject(packet);
 					var responseData = Encoding.UTF8.GetBytes(responseJson);
 					byte[] ba = BitConverter.GetBytes(packetID);
-					stream.WriteAsync(ba, 0, ba.Length, _cancellationTokenSource.Token);
+					stream.Write(ba, 0, ba.Length);
 					ba = BitConverter.GetBytes((long)responseData.Length);
-					stream.WriteAsync(ba, 0, ba.Length, _cancellationTokenSource.Token);
-					stream.WriteAsync(responseData, 0, responseData.Length, _cancellationTokenSource.Token);
+					stream.Write(ba, 0, ba.Length);
+					stream.Write(responseData, 0, responseData.Length);
                     return true;
 				}
 			}

@@ -1,7 +1,7 @@
 /*
  * Keeps preview textures per single GameObject and per set of GameObjects, exposed through the
  * static Instance. Both dictionaries share one CacheSizeLimit, and inserting into a full one first
- * removes one entry from it.
+ * removes one entry from it, if it holds any.
  */
 using System.Linq;
 using System.Text;
@@ -34,7 +34,7 @@ namespace Garlarel.Preview
 		
 		public void PutPreview(GameObject gameObject, Texture2D texture)
 		{
-			if (_cache.Count >= CacheSizeLimit - _multiobjectCache.Count)
+			if (_cache.Count > 0 && _cache.Count >= CacheSizeLimit - _multiobjectCache.Count)
 			{
 				// Removes whichever key the dictionary enumerates first.
 				_cache.Remove(_cache.Keys.First());
@@ -49,7 +49,7 @@ namespace Garlarel.Preview
 		
 		public void PutPreview(GameObject[] gameObjects, Texture2D texture)
 		{
-			if (_multiobjectCache.Count >= CacheSizeLimit - _cache.Count)
+			if (_multiobjectCache.Count > 0 && _multiobjectCache.Count >= CacheSizeLimit - _cache.Count)
 			{
 				_multiobjectCache.Remove(_multiobjectCache.Keys.First());
 			}

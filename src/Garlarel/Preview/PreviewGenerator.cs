@@ -48,7 +48,9 @@ namespace Garlarel.Preview
 			// пересоздаём её только при необходимости
 			if (_renderTexture == null || _renderTexture.width != width || _renderTexture.height != height) {
 				// The texture is kept between calls and rebuilt only when the requested size
-				// changes.
+				// changes; the old one is destroyed, which releases it.
+				if (_renderTexture != null)
+					Destroy(_renderTexture);
 				_renderTexture = new RenderTexture(width, height, 1)
 				{
 					antiAliasing = 16
