@@ -183,11 +183,11 @@ namespace Garlarel.DataManagement
             {
                 foreach (var ceramicArea in ceramicScene.areas)
                 {
-                    // Both calls start here, before AtomicTask runs; the second call for the same
-                    // shape finds it either already cached or already in the request set, and adds
-                    // no second entry.
+                    // Both calls start here, before AtomicTask runs: the area's own shape and its
+                    // clipped shape. A shape named twice is found either already cached or already
+                    // in the request set, and adds no second entry.
                     tasks.AddRange(AtomicTask(progressNotifier, count, currentCount,
-                        ceramicArea.cliped_shape == null ? Task.CompletedTask : LoadContoursAsync(resourcePath, ceramicArea.cliped_shape),
+                        ceramicArea.shape == null ? Task.CompletedTask : LoadContoursAsync(resourcePath, ceramicArea.shape),
                         ceramicArea.cliped_shape == null ? Task.CompletedTask : LoadContoursAsync(resourcePath, ceramicArea.cliped_shape)
                     ));
                 }

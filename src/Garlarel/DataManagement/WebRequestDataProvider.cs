@@ -35,9 +35,9 @@ namespace Garlarel.DataManagement
 
                 await request.SendWebRequest();
 
-                // Any status code below 400 counts as found; Content-Length is read only for the
-                // log message.
-                if (request.responseCode < 400)
+                // Any status code below 400 counts as found, unless no answer came at all;
+                // Content-Length is read only for the log message.
+                if (!request.isNetworkError && request.responseCode < 400)
                 {
                     var sizeString = request.GetResponseHeader("Content-Length");
 
@@ -73,9 +73,9 @@ namespace Garlarel.DataManagement
 
                 string sizeString = request.GetResponseHeader("Content-Length");
 
-                // A missing or unparsable Content-Length, as after a failed request, ends in a
+                // A failed request, or a missing or unparsable Content-Length, ends in a
                 // NetworkException that carries the request error text.
-                if (sizeString != null && long.TryParse(sizeString, out long size))
+                if (!request.isHttpError && !request.isNetworkError && sizeString != null && long.TryParse(sizeString, out long size))
                 {
                     return size;
                 }

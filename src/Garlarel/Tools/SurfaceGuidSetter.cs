@@ -27,7 +27,10 @@ namespace Garlarel.Tools
                 {
                     boxes = GuidDictionary.LoadedSurfaces[surface.Ids.scene_guid].Boxes;
                     surface.Rotation = GuidDictionary.LoadedSurfaces[surface.Ids.scene_guid].Rotation;
-                    GuidDictionary.LoadedSurfaces[surface.Ids.scene_guid] = null;
+                    // The old key is dropped rather than left holding null, which readers of the
+                    // table would dereference; the same guid is written back below.
+                    if (value != surface.Ids.scene_guid)
+                        GuidDictionary.LoadedSurfaces.Remove(surface.Ids.scene_guid);
                 }
             }
 

@@ -123,26 +123,29 @@ namespace Garlarel.SceneManagement.DTOs
                     {
                         // The layered preset is set to four layers. currId advances only past
                         // non-null sub-materials and becomes the property suffix, so the second
-                        // configured layer writes _BaseColor1, _Metallic1 and so on.
+                        // configured layer writes its own data to _BaseColor1, _Metallic1 and so on.
                         result.SetFloat("_LayerCount", 4);
                         var currId = 0;
                         foreach (var (_, ceramicMaterial) in SubMaterials)
                         {
                             if (ceramicMaterial != null)
                             {
-                                ConfigureHDMaterial(result, SubMaterials[currId].materialData, objectsStorage, currId);
+                                ConfigureHDMaterial(result, ceramicMaterial, objectsStorage, currId);
                                 currId++;
                             }
                         }
 
                         // Path.GetFileName drops any folder part, so "maps/w.png" is looked up as
                         // "w.png"; a missing texture is logged and the layer mask stays as the
-                        // preset had it.
-                        var fName = Path.GetFileName(WeightsMap.filename);
-                        if (objectsStorage.Textures.TryGetValue(fName, out var weight_t))
-                            result.SetTexture("_LayerMaskMap", weight_t);
-                        else
-                            Debug.LogError($"Can\'t find texture {fName}.");
+                        // preset had it, as it does when there is no weights map.
+                        if (WeightsMap != null)
+                        {
+                            var fName = Path.GetFileName(WeightsMap.filename);
+                            if (objectsStorage.Textures.TryGetValue(fName, out var weight_t))
+                                result.SetTexture("_LayerMaskMap", weight_t);
+                            else
+                                Debug.LogError($"Can\'t find texture {fName}.");
+                        }
                     }
                     else
                     {
@@ -252,7 +255,7 @@ namespace Garlarel.SceneManagement.DTOs
             if (ceramicMaterial.albedoMap != null)
             {
                 var fName = Path.GetFileName(ceramicMaterial.albedoMap.filename);
-                if (objectsStorage.Textures.TryGetValue(fName, out var albedo))
+                if (fName != null && objectsStorage.Textures.TryGetValue(fName, out var albedo))
                     material.SetTexture("_BaseMap", albedo);
                 else
                     Debug.LogError($"Can\'t find texture {fName}.");
@@ -261,7 +264,7 @@ namespace Garlarel.SceneManagement.DTOs
             if (ceramicMaterial.bumpMap != null)
             {
                 var fName = Path.GetFileName(ceramicMaterial.bumpMap.filename);
-                if (objectsStorage.Textures.TryGetValue(fName, out var bumpMp))
+                if (fName != null && objectsStorage.Textures.TryGetValue(fName, out var bumpMp))
                     material.SetTexture("_BumpMap", bumpMp);
                 else
                     Debug.LogError($"Can\'t find texture {fName}.");
@@ -302,13 +305,13 @@ namespace Garlarel.SceneManagement.DTOs
                 var color = ceramicMaterial.pbr_base_color.ToUnityColor()
                             * new Color(ceramicMaterial.pbr_base, ceramicMaterial.pbr_base, ceramicMaterial.pbr_base);
 
-                // The brightening reads the metalness of this material, not of the layer passed
-                // in, and adds v times metalness, so v 0.4 at metalness 0.5 becomes 0.6. HSVToRGB
-                // keeps values above 1 as HDR by default.
-                if (this.pbr_metalness > 0)
+                // The brightening reads the metalness of the material or layer passed in, and adds
+                // v times metalness, so v 0.4 at metalness 0.5 becomes 0.6. HSVToRGB keeps values
+                // above 1 as HDR by default.
+                if (ceramicMaterial.pbr_metalness > 0)
                 {
                     Color.RGBToHSV(color, out var h, out var s, out var v);
-                    v += v * this.pbr_metalness;
+                    v += v * ceramicMaterial.pbr_metalness;
                     color = Color.HSVToRGB(h, s, v);
                 }
 
@@ -332,7 +335,7 @@ namespace Garlarel.SceneManagement.DTOs
             if (ceramicMaterial.bumpMap != null)
             {
                 var fName = Path.GetFileName(ceramicMaterial.bumpMap.filename);
-                if (objectsStorage.Textures.TryGetValue(fName, out var bumpMp))
+                if (fName != null && objectsStorage.Textures.TryGetValue(fName, out var bumpMp))
                     material.SetTexture("_NormalMap" + indexString, bumpMp);
                 else
                     Debug.LogError($"Can\'t find texture {fName}.");

@@ -54,6 +54,7 @@ namespace Garlarel.SceneManagement.DTOs
         public string parent_guid;
         public string name;
         public CeramicAreaType type;
+        public string shape;
         public string cliped_shape;
         public CeramicMatrix4x4 matrix;
         public string material;

@@ -40,8 +40,9 @@ namespace Garlarel.SceneManagement.Loading
                 if (!ObjectsStorage.Meshes.TryGetValue(ceramicObj.mesh, out var multiMesh) || multiMesh == null)
                 {
                     Debug.LogError($"Can't find mesh {ceramicObj.mesh}.");
-                    // An unknown mesh name makes the method return null instead of a GameObject,
-                    // so callers must handle null.
+                    // An unknown mesh name makes the method drop the object made for it and
+                    // return null instead of a GameObject, so callers must handle null.
+                    Destroy(gameObject);
                     return null;
                 }
 

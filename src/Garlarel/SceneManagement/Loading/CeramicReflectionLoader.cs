@@ -97,10 +97,9 @@ namespace Garlarel.SceneManagement.Loading
 
                         var p = (a + b + c) * 0.5f;
 
-                        // The cross product is not normalised, and its length is twice the
-                        // triangle's area. Triangles are therefore grouped by the exact vector,
-                        // not by direction alone.
-                        var normal = Vector3.Cross(e1, e2);
+                        // The cross product is normalised, so triangles of any size are grouped
+                        // by their direction alone.
+                        var normal = Vector3.Cross(e1, e2).normalized;
                         var hash = VHash(normal);
 
                         // This is Heron's formula. For a 3-4-5 triangle, p is 6 and s is
@@ -248,9 +247,9 @@ namespace Garlarel.SceneManagement.Loading
             reflection.transform.SetFromMatrix(ceramicRoom.matrix.ToUnityMatrix(CoordinateSystemOrientation.ZUpRightHanded));
             //добавляем смещение, чтобы центр локального бокса был перемещен в центр комнаты
             reflection.transform.Translate(ceramicRoom.local_aabb.ToUnityBounds().center);
-            // The shared scene offset is subtracted after placement, along the probe's local axes,
-            // since Translate defaults to self space.
-            reflection.transform.Translate(-SceneLoader.SceneOffset);
+            // The shared scene offset is subtracted after placement, in world space, as the
+            // cubemap renderer's position below is.
+            reflection.transform.Translate(-SceneLoader.SceneOffset, Space.World);
             
             if (GraphicsSettings.renderPipelineAsset is HDRenderPipelineAsset)
             {

@@ -105,8 +105,9 @@ namespace Garlarel.SceneManagement.Loading
             catch (CeramicSceneLoadingException e)
             {
                 IsLoading = false;
-                // LineNumber is 1-based while the split array is 0-based, hence the minus one.
-                var line = e.SceneContent.Split('\n')[e.LineNumber - 1];
+                // LineNumber is 1-based while the split array is 0-based, hence the minus one. An
+                // error with no line in the text, as in an empty file, shows no line.
+                var line = e.SceneContent.Split('\n').ElementAtOrDefault(e.LineNumber - 1);
                 Debug.LogError($"{e.Message}:\n{line}", gameObject);
                 return;
             }
@@ -290,9 +291,10 @@ namespace Garlarel.SceneManagement.Loading
 
         private void InitWindows(List<AbstractWindow> windows)
         {
+            // An unsupported area left a null slot, which has nothing to initialise.
             foreach (var window in windows)
             {
-                window.Init();
+                window?.Init();
             }
         }
 
@@ -303,6 +305,8 @@ namespace Garlarel.SceneManagement.Loading
         private async Task LoadTilesAsync(HierarchyBuilder hierarchyBuilder, ProgressNotifier progressNotifier = null)
         {
             progressNotifier?.UpdateText("Loading tiles");
+            if (CeramicScene.rows == null)
+                return;
 
             foreach (var key in CeramicScene.rows.Keys)
             {
@@ -335,10 +339,14 @@ namespace Garlarel.SceneManagement.Loading
         }
 
         /// <summary>
-        /// Only rooms with a world-space AABB get a trigger.
+        /// Only rooms with a world-space AABB get a trigger; a scene with no plan or floors gets
+        /// none.
         /// </summary>
         private void LoadRoomTriggers()
         {
+            if (CeramicScene.plan == null || CeramicScene.plan.floors == null)
+                return;
+
             var roomManager = RoomManager.Instance;
             
             foreach (var floor in CeramicScene.plan.floors)
@@ -397,6 +405,9 @@ namespace Garlarel.SceneManagement.Loading
         /// </summary>
         private void CreateAmbientLight()
         {
+            if (CeramicScene.plan == null || CeramicScene.plan.floors == null)
+                return;
+
             foreach (var floor in CeramicScene.plan.floors.Where(floor => floor.rooms != null).Where(floor => floor.rooms.Values.Any(room => room.world_aabb != null)))
             {
                 var floorBounds = floor.rooms.Values.Where(room => room.world_aabb != null)
@@ -438,9 +449,9 @@ namespace Garlarel.SceneManagement.Loading
 
         /// <summary>
         /// Runs three passes: a volume reflection for every room, full-resolution planar
-        /// reflections on loaded surfaces, then half-resolution ones on object renderers. A planar
-        /// reflection needs a material listed in the scene, with reflectionLevel above zero and a
-        /// mirror-like name. ActivatePlanarReflections runs after all of them are created.
+        /// reflections on loaded surfaces with a mesh, then half-resolution ones on object
+        /// renderers. A planar reflection needs a material listed in the scene, with
+        /// reflectionLevel above zero and a mirror-like name. ActivatePlanarReflections runs after all of them are created.
         /// </summary>
         private void LoadReflections()
         {
@@ -465,7 +476,7 @@ namespace Garlarel.SceneManagement.Loading
                 if (CeramicScene.materials == null)
                     continue;
                 
-                if (surf.Material?.name != null
+                if (surf.Mesh != null && surf.Material?.name != null
                     && CeramicScene.materials.TryGetValue(surf.Material.name, out var mat)
                     && mat is { reflectionLevel: > 0 } && IsMirrorName(surf.Material.name))
                 {

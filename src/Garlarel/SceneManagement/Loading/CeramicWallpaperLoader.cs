@@ -2,8 +2,8 @@
  * Turns each scene painter into a wallpaper panel object. First, each canvas-type surface has its
  * mesh rebuilt and its renderer hidden. Then each painter gets a GameObject with a Painter
  * component, a convex MeshCollider and a mesh triangulated from copies of its named contour shape.
- * Painters are registered on the shared HierarchyBuilder by guid and parent guid, so its later
- * Build places them.
+ * Painters are registered on the shared HierarchyBuilder by guid and parent guid, either of which
+ * may be missing, so its later Build places them.
  */
 using System;
 using System.Collections.Generic;
@@ -60,7 +60,7 @@ namespace Garlarel.SceneManagement.Loading
                 if (ceramicPainter.guid != null)
                     painter.Guid = Guid.Parse(ceramicPainter.guid);
                 
-                hierarchyBuilder?.RegisterObject(ceramicPainter.id, ceramicPainter.parent_id, Guid.Parse(ceramicPainter.guid), Guid.Parse(ceramicPainter.parent_guid), painterGo);
+                hierarchyBuilder?.RegisterObject(ceramicPainter.id, ceramicPainter.parent_id, CeramicWindowLoader.ParseGuid(ceramicPainter.guid), CeramicWindowLoader.ParseGuid(ceramicPainter.parent_guid), painterGo);
                 
                 painter.Polygon = poly;
                 painter.gameObject.AddComponent<MeshFilter>().sharedMesh = poly.Triangulate();

@@ -151,7 +151,7 @@ namespace Garlarel.SceneManagement.Loading
             }
         }
 
-        private static Guid? ParseGuid(string guid) => Guid.TryParse(guid, out var result) ? result : (Guid?)null;
+        internal static Guid? ParseGuid(string guid) => Guid.TryParse(guid, out var result) ? result : (Guid?)null;
     }
 
     public class CubemapLoader : MonoBehaviour
