@@ -82,4 +82,36 @@ public class MenuTests
         Assert.Null(ScenePicking.Instance.PickedScene);
         Assert.True(Vector3.Distance(new Vector3(1.5f, 0, 2.6f), kitchen.transform.position) < 0.01f);
     }
+
+    [Fact]
+    public void TheMenuOpenedAgainKeepsOneSceneInfoHolder()
+    {
+        PlayerLoop.Install();
+        foreach (var root in UnityEngine.SceneManagement.SceneManager.GetRootGameObjects())
+            UnityEngine.Object.DestroyImmediate(root);
+        UnityEngine.SceneManagement.SceneManager.Scenes["Menu"] = MenuExample.BuildMenu;
+        UnityEngine.SceneManagement.SceneManager.Scenes["MainScene"] = () => { };
+        MenuExample.BuildMenu();
+        // The test runner's command line opens the main scene; the menu is then opened again.
+        PlayerLoop.Run(2);
+        SceneInfoHolder.Instance.LoadMenu();
+        PlayerLoop.Run(2);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<SceneInfoHolder>());
+    }
+
+    [Fact]
+    public void APreviewIsCachedWhenTheOtherKindFillsTheLimit()
+    {
+        GameObject a = new GameObject("A"), b = new GameObject("B");
+        var singleFirst = new GameObject("Preview Cache").AddComponent<Garlarel.Preview.PreviewCache>();
+        singleFirst.CacheSizeLimit = 1;
+        singleFirst.PutPreview(a, new Texture2D(1, 1));
+        singleFirst.PutPreview(new[] { a, b }, new Texture2D(1, 1));
+        Assert.True(singleFirst.TryGetPreview(new[] { a, b }, out _));
+        var setFirst = new GameObject("Preview Cache").AddComponent<Garlarel.Preview.PreviewCache>();
+        setFirst.CacheSizeLimit = 1;
+        setFirst.PutPreview(new[] { a, b }, new Texture2D(1, 1));
+        setFirst.PutPreview(a, new Texture2D(1, 1));
+        Assert.True(setFirst.TryGetPreview(a, out _));
+    }
 }

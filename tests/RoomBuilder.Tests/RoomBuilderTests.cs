@@ -91,6 +91,29 @@ public class RoomBuilderTests
     }
 
     [Fact]
+    public void ARoomDrawnAfterTheFloorEditorGetsItsFloorOnTheGround()
+    {
+        Run(Triangle.Concat(new[] { "editor" }).Concat(Triangle.Select(s => s.StartsWith("mouse ") ? "mouse 1" + s.Substring(6) : s)).ToArray());
+        var floor = Floor.Rooms.Single(r => !r.Ground.Clockwise && r.Ground.Walls[0].StartPoint.x > 5).Ground.Surface.Mesh;
+        Assert.Equal("Floor", floor.name);
+        Assert.All(floor.sharedMesh.vertices, v => Assert.Equal(0, v.y));
+    }
+
+    [Fact]
+    public void ALeftPanelIsMadeOnceAndShownAgainWhenPicked()
+    {
+        new GameObject("Left Panel", typeof(RectTransform)).AddComponent<LeftPanelHandler>();
+        var first = new GameObject("First", typeof(RectTransform)).AsPrefab();
+        var second = new GameObject("Second", typeof(RectTransform)).AsPrefab();
+        LeftPanelHandler.SetLeftPanel(first);
+        LeftPanelHandler.SetLeftPanel(second);
+        LeftPanelHandler.SetLeftPanel(first);
+        var panels = GameObject.Find("Left Panel").transform.Cast<Transform>().Select(t => t.gameObject).ToList();
+        Assert.Equal(2, panels.Count);
+        Assert.Equal(new[] { true, false }, panels.Select(p => p.activeSelf));
+    }
+
+    [Fact]
     public void CameraPansZoomsTurnsAndSwitchesMode()
     {
         var output = Run(Triangle.Concat(new[]
