@@ -1,5 +1,6 @@
 // The host example's small HTTP server: serves the files of one folder on loopback, answering GET
-// with the file and HEAD with its Content-Length, and 404 for anything missing.
+// with the file and HEAD with its Content-Length, and 404 with a short error page for anything
+// missing.
 using System;
 using System.IO;
 using System.Net;
@@ -9,6 +10,7 @@ public sealed class HttpFolderServer : IDisposable
 {
     private readonly HttpListener _listener = new HttpListener();
     private readonly string _root;
+    private static readonly byte[] NotFound = System.Text.Encoding.UTF8.GetBytes("Not found");
     public string Prefix { get; }
 
     public HttpFolderServer(string root, int port)
@@ -29,15 +31,13 @@ public sealed class HttpFolderServer : IDisposable
             catch (Exception) { return; }
             var path = Path.GetFullPath(Path.Combine(_root, Uri.UnescapeDataString(context.Request.Url.AbsolutePath.TrimStart('/'))));
             var response = context.Response;
-            if (!path.StartsWith(_root) || !File.Exists(path))
+            var found = path.StartsWith(_root) && File.Exists(path);
+            var data = found ? File.ReadAllBytes(path) : NotFound;
+            if (!found)
                 response.StatusCode = 404;
-            else
-            {
-                var data = File.ReadAllBytes(path);
-                response.ContentLength64 = data.Length;
-                if (context.Request.HttpMethod != "HEAD")
-                    await response.OutputStream.WriteAsync(data, 0, data.Length);
-            }
+            response.ContentLength64 = data.Length;
+            if (context.Request.HttpMethod != "HEAD")
+                await response.OutputStream.WriteAsync(data, 0, data.Length);
             response.Close();
         }
     }

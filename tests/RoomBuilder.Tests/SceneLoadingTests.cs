@@ -8,6 +8,7 @@ using Garlarel.DataManagement;
 using Garlarel.Exceptions;
 using Garlarel.SceneManagement.DTOs;
 using Garlarel.SceneManagement.Loading;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -40,6 +41,10 @@ public class SceneLoadingTests
         var green = GameObject.Find("Green window").GetComponent<GreenWindow>();
         Assert.Equal(1, green.YellowWindowCount);
         Assert.Equal(3, green.transform.Find("Row row1").childCount);
+
+        // A surface given a new guid leaves no empty entry for the wallpaper step to trip on.
+        GuidDictionary.LoadedSurfaces.Values.First().Guid = Guid.NewGuid().ToString();
+        scene.CeramicSceneLoader.WallpaperLoader.Load(new CeramicPainter[0], scene.CeramicSceneLoader.ObjectsStorage, null);
     }
 
     [Fact]
@@ -59,6 +64,9 @@ public class SceneLoadingTests
         var missing = new WebRequestDataProvider(scene.Settings).GetStreamAsync(server.Prefix + "nothing.png");
         PlayerLoop.RunUntil(() => missing.IsCompleted, 2000);
         Assert.IsType<NetworkException>(missing.Exception.InnerException);
+        var size = new WebRequestDataProvider(scene.Settings).GetSizeAsync(server.Prefix + "nothing.png");
+        PlayerLoop.RunUntil(() => size.IsCompleted, 2000);
+        Assert.IsType<NetworkException>(size.Exception?.InnerException);
     }
 
     [Fact]
@@ -103,9 +111,127 @@ public class SceneLoadingTests
             Debug.Sink = Console.Error.WriteLine;
         }
         Assert.Contains(log, l => l.Contains("Scene parse error. Bad character on line 2") && l.EndsWith("\"objects\": ]"));
+        File.WriteAllText(path, "");
+        Debug.Sink = log.Add;
+        try
+        {
+            Assert.True(Load(path));
+        }
+        finally
+        {
+            Debug.Sink = Console.Error.WriteLine;
+        }
+        Assert.Contains(log, l => l.Contains("Scene parse error. Bad character on line 0"));
 
         Assert.True(Load(Jscene));
         Assert.NotNull(GameObject.Find("Table meshPart"));
+    }
+
+    /// <summary>Loads the sample scene changed by the given edit, the way the load_scene command does.</summary>
+    private static (MainScene, List<string>) LoadChanged(Action<JObject> change)
+    {
+        var json = JObject.Parse(File.ReadAllText(Jscene));
+        change((JObject)json["scene"]);
+        var path = Path.Combine(Path.GetTempPath(), "Changed_Room.jscene");
+        File.WriteAllText(path, json.ToString());
+        var scene = MainScene.Create();
+        scene.SceneLoader.PathToJson = path;
+        scene.SceneLoader.PathToResourcesFolder = Folder;
+        var log = new List<string>();
+        Debug.Sink = log.Add;
+        try
+        {
+            Assert.True(Program.Await(scene.SceneLoader.RunAsync(new DiskDataProvider())));
+        }
+        finally
+        {
+            Debug.Sink = Console.Error.WriteLine;
+        }
+        Assert.Contains(log, l => l.StartsWith("Scene building finished"));
+        return (scene, log);
+    }
+
+    [Fact]
+    public void ASceneWithoutSomeOfItsPartsStillLoads()
+    {
+        LoadChanged(s => s.Remove("plan"));
+        LoadChanged(s => s.Remove("rows"));
+        var (_, log) = LoadChanged(s => s["areas"][0]["type"] = 9);
+        Assert.Contains("Error: Unsupported area type: 9", log);
+        LoadChanged(s => { ((JObject)s["painters"][0]).Remove("guid"); ((JObject)s["painters"][0]).Remove("parent_guid"); });
+        // A mirror surface with no shape gets no mesh and no reflection.
+        LoadChanged(s => ((JArray)s["surfaces"]).Add(JObject.FromObject(new { guid = Guid.NewGuid().ToString(), type = "Face", visible = true, Material = "Mirror", matrix = s["surfaces"][0]["matrix"] })));
+    }
+
+    [Fact]
+    public void AnAreasOwnShapeIsLoadedBesideItsClippedShape()
+    {
+        var (scene, _) = LoadChanged(s => s["areas"][0]["shape"] = "./window_black.contour");
+        Assert.True(scene.CeramicSceneLoader.ObjectsStorage.Contours.ContainsKey("./window_black.contour"));
+    }
+
+    [Fact]
+    public void TheRoomProbeIsMovedByTheSceneOffsetInWorldSpace()
+    {
+        LoadChanged(s =>
+        {
+            s["ground_position"] = new JArray(1, 0, 0);
+            s["plan"]["floors"][0]["rooms"]["r1"]["matrix"] = JArray.Parse("[[0,1,0,0],[-1,0,0,0],[0,0,1,0],[4,0,0,1]]");
+        });
+        var room = CeramicSceneLoader.Instance.CeramicScene.plan.floors[0].rooms["r1"];
+        var expected = room.matrix.ToUnityMatrix(CoordinateSystemOrientation.ZUpRightHanded).MultiplyPoint(Garlarel.Utils.BoundsUtils.ToUnityBounds(room.local_aabb).center) - SceneLoader.SceneOffset;
+        Assert.True(Vector3.Distance(expected, GameObject.Find("ReflectionProbe").transform.position) < 1E-4f);
+    }
+
+    [Fact]
+    public void SurfacesOfADestroyedSceneStopListeningToTheVisibilityToggle()
+    {
+        Assert.True(Program.Await(MainScene.Create().LocalSceneLoader.LoadScene(Jscene, Folder)));
+        Assert.True(Program.Await(MainScene.Create().LocalSceneLoader.LoadScene(Jscene, Folder)));
+        var toggle = typeof(BuildModeToggle).GetField("OnSurfacesVisionChange", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+        ((Action<bool>)toggle.GetValue(null))(true);
+        Assert.DoesNotContain(((Action<bool>)toggle.GetValue(null)).GetInvocationList(), d => d.Target is Surface surface && surface.Mesh is not null && surface.Mesh == null);
+    }
+
+    [Fact]
+    public void LayeredMaterialsTakeEachLayersOwnData()
+    {
+        var scene = MainScene.Create();
+        var material = Newtonsoft.Json.JsonConvert.DeserializeObject<CeramicMaterial>(
+            "{\"pbr_opacity\": 1, \"Material 0\": {\"Lit\": {\"pbr_base\": 1, \"pbr_base_color\": [1, 0, 0]}}, \"Material 2\": {\"Lit\": {\"pbr_base\": 1, \"pbr_base_color\": [0, 0, 1]}}}");
+        UnityEngine.Rendering.GraphicsSettings.renderPipelineAsset = new UnityEngine.Rendering.HighDefinition.HDRenderPipelineAsset();
+        try
+        {
+            var result = material.ToUnityMaterial("Layered", scene.Settings.PresetPool, scene.CeramicSceneLoader.ObjectsStorage, true, null);
+            Assert.Equal((1f, 0f, 0f), (result.GetColor("_BaseColor0").r, result.GetColor("_BaseColor0").g, result.GetColor("_BaseColor0").b));
+            Assert.Equal((0f, 0f, 1f), (result.GetColor("_BaseColor1").r, result.GetColor("_BaseColor1").g, result.GetColor("_BaseColor1").b));
+        }
+        finally
+        {
+            UnityEngine.Rendering.GraphicsSettings.renderPipelineAsset = null;
+        }
+    }
+
+    [Fact]
+    public void AMirrorProbeFacesThePlaneWithTheLargestArea()
+    {
+        var scene = MainScene.Create();
+        var mirror = new GameObject("Mirror", typeof(MeshFilter));
+        // Three triangles of two sizes facing -z (area 3), and one larger single triangle facing +x (area 2.5).
+        mirror.GetComponent<MeshFilter>().sharedMesh = new Mesh
+        {
+            vertices = new[]
+            {
+                new Vector3(0, 0, 0), new Vector3(0, 2, 0), new Vector3(2, 0, 0),
+                new Vector3(2, 0, 0), new Vector3(2, 1, 0), new Vector3(3, 0, 0),
+                new Vector3(3, 0, 0), new Vector3(3, 1, 0), new Vector3(4, 0, 0),
+                new Vector3(5, 0, 0), new Vector3(5, 0, -2), new Vector3(5, 2.5f, 0)
+            },
+            triangles = Enumerable.Range(0, 12).ToArray()
+        };
+        var probe = scene.CeramicSceneLoader.ReflectionLoader.LoadPlanarReflection(mirror, 0);
+        scene.CeramicSceneLoader.SceneBuildedEvent(null);
+        Assert.True(Vector3.Distance(new Vector3(0, 0, -1), probe.transform.localRotation * Vector3.up) < 1E-4f);
     }
 
     private static MemoryStream Bytes(Action<BinaryWriter> write)
