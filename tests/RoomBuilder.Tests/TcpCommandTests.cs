@@ -49,6 +49,8 @@ public class TcpCommandTests
         Assert.Contains("\"replyCode\":\"-1\"", replies[2]);
         Assert.Equal("closed", replies[3]);
 
+        // A client that hangs up by itself ends its session too.
+        RunClient(8813, stream => TcpClientExample.Receive(stream).ToString());
         // The next client is served, and close_app ends the program.
         var next = RunClient(8813, stream =>
         {
