@@ -40,7 +40,8 @@ public class Surface : BlackWindowHolder, IGuidHolder
         Visible = true;
         Type = CeramicSurfaceType.Face;
         Boxes = new List<Box>();
-        // The static event keeps a reference to each surface until its mesh object is destroyed.
+        // The static event keeps a reference to each surface until a toggle finds its mesh object
+        // destroyed.
         BuildModeToggle.OnSurfacesVisionChange += VisionChange;
     }
 

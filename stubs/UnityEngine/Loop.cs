@@ -2,7 +2,8 @@
 // (the example under host/) creates GameObjects, adds the project's components and calls
 // PlayerLoop.Step once a frame: posted async continuations, Start (not on objects already being
 // destroyed), physics (rigidbody velocity and trigger enter/stay/exit by bounds), Update,
-// coroutines, LateUpdate, end-of-frame destruction and scene switches. Messages are found by name through reflection, as Unity does.
+// coroutines, LateUpdate, end-of-frame destruction and scene switches. Messages are found by name
+// through reflection, as Unity does.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;

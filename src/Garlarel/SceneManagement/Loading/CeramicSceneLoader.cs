@@ -451,7 +451,8 @@ namespace Garlarel.SceneManagement.Loading
         /// Runs three passes: a volume reflection for every room, full-resolution planar
         /// reflections on loaded surfaces with a mesh, then half-resolution ones on object
         /// renderers. A planar reflection needs a material listed in the scene, with
-        /// reflectionLevel above zero and a mirror-like name. ActivatePlanarReflections runs after all of them are created.
+        /// reflectionLevel above zero and a mirror-like name. ActivatePlanarReflections runs after
+        /// all of them are created.
         /// </summary>
         private void LoadReflections()
         {
