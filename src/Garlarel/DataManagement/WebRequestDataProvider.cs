@@ -35,9 +35,9 @@ namespace Garlarel.DataManagement
 
                 await request.SendWebRequest();
 
-                // Any status code below 400 counts as found, unless no answer came at all;
-                // Content-Length is read only for the log message.
-                if (!request.isNetworkError && request.responseCode < 400)
+                // Any status code below 400 counts as found; Content-Length is read only for the
+                // log message.
+                if (request.responseCode < 400)
                 {
                     var sizeString = request.GetResponseHeader("Content-Length");
 
