@@ -105,22 +105,14 @@ public class SceneLoadingTests
         try
         {
             Assert.True(Load(path));
-        }
-        finally
-        {
-            Debug.Sink = Console.Error.WriteLine;
-        }
-        Assert.Contains(log, l => l.Contains("Scene parse error. Bad character on line 2") && l.EndsWith("\"objects\": ]"));
-        File.WriteAllText(path, "");
-        Debug.Sink = log.Add;
-        try
-        {
+            File.WriteAllText(path, "");
             Assert.True(Load(path));
         }
         finally
         {
             Debug.Sink = Console.Error.WriteLine;
         }
+        Assert.Contains(log, l => l.Contains("Scene parse error. Bad character on line 2") && l.EndsWith("\"objects\": ]"));
         Assert.Contains(log, l => l.Contains("Scene parse error. Bad character on line 0"));
 
         Assert.True(Load(Jscene));
