@@ -28,7 +28,7 @@ namespace WindowsChanging
         protected static Vector2 CalcPoint(Vector2 position, CoordinateSystem windowHolderCoord, CoordinateSystem contSys,
             Rect oldLeft, Rect oldUp, Rect oldRight, Rect oldDown, float leftOffset, float upOffset, float rightOffset, float downOffset)
         {
-            Vector2 oldPoint = (Vector2)windowHolderCoord.TransformPointFromCoordSys(position, contSys);
+            Vector2 oldPoint = windowHolderCoord.TransformPointFromCoordSys(position, contSys);
             // Left wins over right and up wins over down, but the x and y checks are separate, so
             // a vertex in a corner box moves on both axes; for example, leftOffset -0.2 moves x
             // from 0.05 to 0.25.
@@ -51,8 +51,7 @@ namespace WindowsChanging
             {
                 oldPoint.y -= downOffset;
             }
-            position = (Vector2)contSys.TransformPointFromCoordSys(oldPoint, windowHolderCoord);
-            return position;
+            return contSys.TransformPointFromCoordSys(oldPoint, windowHolderCoord);
         }
         protected static bool PointInsideRect(Rect rect, Vector2 point)
         {

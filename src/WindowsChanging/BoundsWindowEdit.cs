@@ -16,12 +16,12 @@ namespace WindowsChanging
         public static void Change(ITransformedContour oldWindow, ITransformedContour newWindow, ITransformedContour childWindow, float accuracy)
         {
             // Vertices are tested and shifted in the new window's coordinate system.
-            var C3 = newWindow.CoordinateSystem;
+            var newCoord = newWindow.CoordinateSystem;
             BoundBoxCalculator.FindAllBoxes(oldWindow.GetContours(), accuracy, out Rect oldLeft, out Rect oldUp, out Rect oldRight, out Rect oldDown);
             BoundBoxCalculator.FindAllBoxes(newWindow.GetContours(), accuracy, out Rect newLeft, out Rect newUp, out Rect newRight, out Rect newDown);
 
             OffsetCalculator.CalculateOffsets(oldLeft, newLeft, oldUp, newUp, oldRight, newRight, oldDown, newDown, out float leftOffset, out float upOffset, out float rightOffset, out float downOffset);
-            CheckPointOffset(childWindow, C3, oldLeft, oldUp, oldRight, oldDown, leftOffset, upOffset, rightOffset, downOffset);
+            CheckPointOffset(childWindow, newCoord, oldLeft, oldUp, oldRight, oldDown, leftOffset, upOffset, rightOffset, downOffset);
 
         }
     }

@@ -57,15 +57,13 @@ namespace WindowsChanging
                 }
                 // Start's x and z are read back as the 2D x and y, reversing the lift done in
                 // AddPoint.
-                var floorLine = new Vector2(edge.WallPoints.Start.x, edge.WallPoints.Start.z);
-                bounds.Add(floorLine);
+                bounds.Add(new Vector2(edge.WallPoints.Start.x, edge.WallPoints.Start.z));
             }
             var newContour = new Contour();
             newContour.Type = contour.Type;
             foreach (var p in bounds)
             {
-                var point = new PointWithUV(p);
-                newContour.Vertices.Add(point);
+                newContour.Vertices.Add(new PointWithUV(p));
             }
 
             return newContour;

@@ -44,12 +44,11 @@ namespace WindowsChanging
                 
                 for (int i = 0; i < count; i++)
                 {
-                    var p2 = innerContour.Vertices[i].Position;
-                    var p3 = coord.TransformPoint(p2);
+                    var contourPoint = innerContour.Vertices[i].Position;
+                    var worldPoint = coord.TransformPoint(contourPoint);
                     // Each vertex goes from the coordinate system to world space and then into the
                     // window's local space, with z dropped.
-                    var p4 = (Vector2) window.transform.InverseTransformPoint(p3);
-                    innerContour.Vertices[i].Position = p4;
+                    innerContour.Vertices[i].Position = window.transform.InverseTransformPoint(worldPoint);
                 }
 
                 window.Polygon.Contours.Add(innerContour);

@@ -27,12 +27,12 @@ namespace WindowsChanging
         {
             foreach (var greenWindow in blackWindow.GetGreenWindows())
             {
-                var BWCount = blackWindow.GreenWindowCount;
+                var greenWindowCount = blackWindow.GreenWindowCount;
                 TransformedContour oldWindow = Copier.CopyWindow(greenWindow);
                 // With one green window, it is rebuilt as a zero-seam copy of the whole black
                 // outline. With several, each is only shifted by how the black window's border
                 // bands moved, measured with 0.1 accuracy.
-                if (BWCount == 1)
+                if (greenWindowCount == 1)
                 {
                     EquidistantWindowEdit.Change(blackWindow.CoordinateSystem, blackWindow.Polygon,
                         blackWindow.gameObject, 0, greenWindow);

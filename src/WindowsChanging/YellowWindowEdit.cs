@@ -29,35 +29,35 @@ namespace WindowsChanging
             {
                 return;
             }
-            int YWcount = 0;
+            int filled = 0;
             // The array holds exactly YellowWindowCount entries, filled in the order
             // GetYellowWindows yields them.
-            YellowWindow[] YW_array = new YellowWindow[count];
+            YellowWindow[] yellowWindows = new YellowWindow[count];
             foreach (var yellowWindow in greenWindow.GetYellowWindows())
             {
-                YW_array[YWcount] = yellowWindow;
-                YWcount++;
+                yellowWindows[filled] = yellowWindow;
+                filled++;
             }
 
-            var C1 = greenWindow.CoordinateSystem;
+            var greenCoord = greenWindow.CoordinateSystem;
             List<Garlarel.Contour> contours = greenWindow.GetContours();
-            YellowWindow[] YW_array_ordered = YW_array.OrderBy(x => x.transform.position.y).ToArray();
+            YellowWindow[] orderedYellowWindows = yellowWindows.OrderBy(x => x.transform.position.y).ToArray();
 
             for (int i=0;i<count;i++)
             {
-                CoordinateSystem C2 = YW_array_ordered[i].CoordinateSystem;
+                CoordinateSystem yellowCoord = orderedYellowWindows[i].CoordinateSystem;
                 // Bounds are found again for each yellow window, because each one has its own
                 // coordinate system.
-                FindBorders(contours, C1, C2, out float X1, out float X2, out float Y1, out float Y2);
-                List<Garlarel.Contour> YW_contours = YW_array_ordered[i].GetContours();
+                FindBorders(contours, greenCoord, yellowCoord, out float minX, out float maxX, out float minY, out float maxY);
+                List<Garlarel.Contour> yellowContours = orderedYellowWindows[i].GetContours();
                 // The first contour needs at least four vertices: the two with the smallest x take
-                // X1 and the two with the largest x take X2. For example, x values -0.8, -0.8,
+                // minX and the two with the largest x take maxX. For example, x values -0.8, -0.8,
                 // 0.8, 0.8 with green bounds -1 to 1 become -1, -1, 1, 1.
-                IPointWithUV[] YW_contSorted = YW_contours[0].Vertices.OrderBy(x => x.Position.x).ToArray();
-                YW_contSorted[0].Position = new Vector2(X1, YW_contSorted[0].Position.y);
-                YW_contSorted[1].Position = new Vector2(X1, YW_contSorted[1].Position.y);
-                YW_contSorted[2].Position = new Vector2(X2, YW_contSorted[2].Position.y);
-                YW_contSorted[3].Position = new Vector2(X2, YW_contSorted[3].Position.y);
+                IPointWithUV[] sortedByX = yellowContours[0].Vertices.OrderBy(x => x.Position.x).ToArray();
+                sortedByX[0].Position = new Vector2(minX, sortedByX[0].Position.y);
+                sortedByX[1].Position = new Vector2(minX, sortedByX[1].Position.y);
+                sortedByX[2].Position = new Vector2(maxX, sortedByX[2].Position.y);
+                sortedByX[3].Position = new Vector2(maxX, sortedByX[3].Position.y);
 
                 // A single yellow window is both first and last, so both of its horizontal edges
                 // may snap.
@@ -70,29 +70,29 @@ namespace WindowsChanging
                     BoundBoxCalculator.GetVerticalRects(oldx1, oldx2, oldy1, oldy2, 0.1f, out Rect up, out Rect down);
                     // This sort runs after the x change, on the same vertex objects, so it edits
                     // the updated positions.
-                    IPointWithUV[] YW_contSorted2 = YW_contours[0].Vertices.OrderBy(x => x.Position.y).ToArray();
+                    IPointWithUV[] sortedByY = yellowContours[0].Vertices.OrderBy(x => x.Position.y).ToArray();
                     if (isFirst)
                     {
-                        Vector2 oldPoint1 = (Vector2)oldGreenWindow.CoordinateSystem.TransformPointFromCoordSys(YW_contSorted2[0].Position, C2);
+                        Vector2 oldPoint1 = oldGreenWindow.CoordinateSystem.TransformPointFromCoordSys(sortedByY[0].Position, yellowCoord);
                         // The lowest vertex is mapped into the old green system and tested against
-                        // the bottom band; if it lay there, both lowest vertices move to Y1, the
+                        // the bottom band; if it lay there, both lowest vertices move to minY, the
                         // new green bottom.
                         if (PointInsideRect(down, oldPoint1))
                         {
-                            YW_contSorted2[0].Position = new Vector2(YW_contSorted2[0].Position.x, Y1);
-                            YW_contSorted2[1].Position = new Vector2(YW_contSorted2[1].Position.x, Y1);
+                            sortedByY[0].Position = new Vector2(sortedByY[0].Position.x, minY);
+                            sortedByY[1].Position = new Vector2(sortedByY[1].Position.x, minY);
                         }
                     }
                     if (isLast)
                     {
                         // For the top window, the third-lowest vertex, which is the lower of the
                         // top pair, is tested against the top band; on a hit, both top vertices
-                        // move to Y2.
-                        Vector2 oldPoint2 = (Vector2)oldGreenWindow.CoordinateSystem.TransformPointFromCoordSys(YW_contSorted2[2].Position, C2);
+                        // move to maxY.
+                        Vector2 oldPoint2 = oldGreenWindow.CoordinateSystem.TransformPointFromCoordSys(sortedByY[2].Position, yellowCoord);
                         if (PointInsideRect(up, oldPoint2))
                         {
-                            YW_contSorted2[2].Position = new Vector2(YW_contSorted2[2].Position.x, Y2);
-                            YW_contSorted2[3].Position = new Vector2(YW_contSorted2[3].Position.x, Y2);
+                            sortedByY[2].Position = new Vector2(sortedByY[2].Position.x, maxY);
+                            sortedByY[3].Position = new Vector2(sortedByY[3].Position.x, maxY);
                         }
                     }
                 }
@@ -105,36 +105,36 @@ namespace WindowsChanging
         /// the first vertex, so the first contour must hold a vertex. With matching systems, points
         /// (0,0) and (2,3) give 0 to 2 in x and 0 to 3 in y.
         /// </summary>
-        private static void FindBorders(List<Garlarel.Contour> contours, CoordinateSystem greenCoord, CoordinateSystem YellowCoord, out float minX, out float maxX, out float minY, out float maxY)
+        private static void FindBorders(List<Garlarel.Contour> contours, CoordinateSystem greenCoord, CoordinateSystem yellowCoord, out float minX, out float maxX, out float minY, out float maxY)
         {
-            Vector3 wGlobal4 = contours[0].Vertices[0].Position;
-            Vector3 wYellowCoord = YellowCoord.TransformPointFromCoordSys(wGlobal4, greenCoord);
+            Vector3 firstGreenPoint = contours[0].Vertices[0].Position;
+            Vector3 firstYellowPoint = yellowCoord.TransformPointFromCoordSys(firstGreenPoint, greenCoord);
 
-            minX = wYellowCoord.x;
-            minY = wYellowCoord.y;
+            minX = firstYellowPoint.x;
+            minY = firstYellowPoint.y;
             maxX = minX;
             maxY = minY;
             foreach (var contour in contours)
             {
                 foreach (var point in contour.Vertices)
                 {
-                    Vector3 wGlobal = point.Position;
-                    Vector3 w = YellowCoord.TransformPointFromCoordSys(wGlobal, greenCoord);  // В системе желтого корректируем
-                    if (w.x < minX)
+                    Vector3 greenPoint = point.Position;
+                    Vector3 yellowPoint = yellowCoord.TransformPointFromCoordSys(greenPoint, greenCoord);  // В системе желтого корректируем
+                    if (yellowPoint.x < minX)
                     {
-                        minX = w.x;
+                        minX = yellowPoint.x;
                     }
-                    if (w.x > maxX)
+                    if (yellowPoint.x > maxX)
                     {
-                        maxX = w.x;
+                        maxX = yellowPoint.x;
                     }
-                    if (w.y < minY)
+                    if (yellowPoint.y < minY)
                     {
-                        minY = w.y;
+                        minY = yellowPoint.y;
                     }
-                    if (w.y > maxY)
+                    if (yellowPoint.y > maxY)
                     {
-                        maxY = w.y;
+                        maxY = yellowPoint.y;
                     }
                 }
             }
