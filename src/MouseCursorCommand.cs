@@ -59,7 +59,6 @@ public class MouseCursorCommand : AbstractCommand
             return;
         // The hit point is the ray origin plus its direction times the distance that Raycast wrote
         // out.
-        var hitPoint = mouseRay.origin + mouseRay.direction * hitDistance;
-        HitPoint = hitPoint;
+        HitPoint = mouseRay.origin + mouseRay.direction * hitDistance;
     }
 }

@@ -269,9 +269,8 @@ namespace Garlarel.DataManagement
             // storage is passed to ToUnityMaterial.
             if (ceramicScene.materials != null)
             {
-                foreach (var (key, value) in ceramicScene.materials)
+                foreach (var (name, ceramicMaterial) in ceramicScene.materials)
                 {
-                    var (name, ceramicMaterial) = (key, value);
                     LoadMaterial(name, ceramicMaterial, ceramicScene.environment);
                 }
             }

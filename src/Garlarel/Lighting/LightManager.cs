@@ -88,9 +88,7 @@ namespace Garlarel.Lighting
 
             foreach (var index in indexes)
             {
-                var info = LoadedSceneData.Lights[index];
-                var unityLight = info.Item1;
-                var ceramicInfo = info.Item2;
+                var (unityLight, ceramicInfo) = LoadedSceneData.Lights[index];
                 // Writes the new power into the stored description, then lets the loader reapply
                 // it to the Unity light.
                 ceramicInfo.power = power;

@@ -271,9 +271,7 @@ namespace Garlarel.Network
 			// thread.
 			if (_messageQueue.Count > 0)
 			{
-				var pair = _messageQueue.Dequeue();
-				var packetID = pair.packetId;
-				var message = pair.message;
+				var (packetID, message) = _messageQueue.Dequeue();
 				Debug.Log("Got message: " + message + ".");
 
 				var command = JsonConvert.DeserializeObject<Command>(message);

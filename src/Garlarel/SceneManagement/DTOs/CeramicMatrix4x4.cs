@@ -24,14 +24,12 @@ namespace Garlarel.SceneManagement.DTOs
             // Matrix4x4's four-vector constructor takes columns. Each entry is read with
             // YUpLeftHanded as both source and target, and fewer than four entries throws from the
             // list indexer.
-            var matrix = new Matrix4x4(
+            return new Matrix4x4(
                     this[0].ToUnityVector4(CoordinateSystemOrientation.YUpLeftHanded),
                     this[1].ToUnityVector4(CoordinateSystemOrientation.YUpLeftHanded),
                     this[2].ToUnityVector4(CoordinateSystemOrientation.YUpLeftHanded),
                     this[3].ToUnityVector4(CoordinateSystemOrientation.YUpLeftHanded)
                 ).Convert(sourceOrientation, CoordinateSystemOrientation.YUpLeftHanded, sourceVectorOrientation);
-
-            return matrix;
         }
 
         public static CeramicMatrix4x4 FromUnityMatrix4x4(
@@ -50,15 +48,13 @@ namespace Garlarel.SceneManagement.DTOs
 
             // Mirrors ToUnityMatrix: the whole matrix is converted first, then each column is
             // stored with matching source and target orientation.
-            var ceramicMatrix = new CeramicMatrix4x4
+            return new CeramicMatrix4x4
             {
                 CeramicVector4.FromUnityVector4(matrix.GetColumn(0), CoordinateSystemOrientation.YUpLeftHanded),
                 CeramicVector4.FromUnityVector4(matrix.GetColumn(1), CoordinateSystemOrientation.YUpLeftHanded),
                 CeramicVector4.FromUnityVector4(matrix.GetColumn(2), CoordinateSystemOrientation.YUpLeftHanded),
                 CeramicVector4.FromUnityVector4(matrix.GetColumn(3), CoordinateSystemOrientation.YUpLeftHanded)
             };
-
-            return ceramicMatrix;
         }
     }
 }

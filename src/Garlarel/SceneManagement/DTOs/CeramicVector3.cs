@@ -15,8 +15,7 @@ namespace Garlarel.SceneManagement.DTOs
     {
         public Vector3 ToUnityVector3(CoordinateSystemOrientation sourceOrientation = CoordinateSystemOrientation.ZUpRightHanded)
         {
-            var vector = new Vector3(this[0], this[1], this[2]).Convert(sourceOrientation, CoordinateSystemOrientation.YUpLeftHanded);
-            return vector;
+            return new Vector3(this[0], this[1], this[2]).Convert(sourceOrientation, CoordinateSystemOrientation.YUpLeftHanded);
         }
 
         public static CeramicVector3 FromUnityVector3(Vector3 vector, CoordinateSystemOrientation targetOrientation = CoordinateSystemOrientation.ZUpRightHanded)

@@ -17,9 +17,7 @@ namespace Garlarel.SceneManagement.DTOs
     {
         public Vector4 ToUnityVector4(CoordinateSystemOrientation sourceOrientation = CoordinateSystemOrientation.ZUpRightHanded)
         {
-            var vector = new Vector4(this[0], this[1], this[2], this[3]);
-
-            return vector.Convert(sourceOrientation, CoordinateSystemOrientation.YUpLeftHanded);
+            return new Vector4(this[0], this[1], this[2], this[3]).Convert(sourceOrientation, CoordinateSystemOrientation.YUpLeftHanded);
         }
 
         public static CeramicVector4 FromUnityVector4(

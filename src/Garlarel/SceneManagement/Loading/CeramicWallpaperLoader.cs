@@ -67,7 +67,7 @@ namespace Garlarel.SceneManagement.Loading
                 painter.InvoluteGuid = ceramicPainter.involute;
                 // The offset is converted from Z-up right-handed coordinates, and the cast to
                 // Vector2 drops the z component.
-                painter.Offset = (Vector2) ceramicPainter.offset.ToUnityVector3(CoordinateSystemOrientation.ZUpRightHanded);
+                painter.Offset = ceramicPainter.offset.ToUnityVector3(CoordinateSystemOrientation.ZUpRightHanded);
             }
         }
     }
