@@ -53,23 +53,23 @@ public class Surface : BlackWindowHolder, IGuidHolder
 
         // Converts the matrix from Z-up right-handed to Y-up left-handed and subtracts the scene
         // offset from its translation column.
-        var m = ceramicSurface.matrix.ToUnityMatrix(CoordinateSystemOrientation.YUpLeftHanded, CoordinateSystemOrientation.ZUpRightHanded);
-        var vp = m.GetColumn(3);
-        vp -= (Vector4)SceneLoader.SceneOffset;
-        m.SetColumn(3, vp);
-        CoordinateSystem = new CoordinateSystem(m);
-        var m2 = ceramicSurface.matrix.ToUnityMatrix(CoordinateSystemOrientation.ZUpRightHanded);
+        var matrix = ceramicSurface.matrix.ToUnityMatrix(CoordinateSystemOrientation.YUpLeftHanded, CoordinateSystemOrientation.ZUpRightHanded);
+        var position = matrix.GetColumn(3);
+        position -= (Vector4)SceneLoader.SceneOffset;
+        matrix.SetColumn(3, position);
+        CoordinateSystem = new CoordinateSystem(matrix);
+        var sceneMatrix = ceramicSurface.matrix.ToUnityMatrix(CoordinateSystemOrientation.ZUpRightHanded);
 
-        var v2 = m2.GetColumn(1);
-        var v3 = m2.GetColumn(2);
+        var yAxis = sceneMatrix.GetColumn(1);
+        var zAxis = sceneMatrix.GetColumn(2);
         // Looks along the negative second column, with the third column as up.
-        Rotation = Quaternion.LookRotation(-v2, v3);
+        Rotation = Quaternion.LookRotation(-yAxis, zAxis);
 
         if (ceramicSurface.Material != null)
         {
             // An unknown material name leaves Material null.
-            if (Garlarel.DataManagement.CeramicObjectsStorage.Instance.Materials.TryGetValue(ceramicSurface.Material, out Material m3))
-                Material = m3;
+            if (Garlarel.DataManagement.CeramicObjectsStorage.Instance.Materials.TryGetValue(ceramicSurface.Material, out Material material))
+                Material = material;
         }
     }
 

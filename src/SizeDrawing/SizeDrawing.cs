@@ -46,7 +46,7 @@ namespace SizeDrawing
 
         private void Start()
         {
-            Field.onValidateInput = (text, index, symbol) => InputFieldFunctions.MyValidate(symbol);
+            Field.onValidateInput = (text, index, symbol) => InputFieldFunctions.Validate(symbol);
         }
 
         public void Select()

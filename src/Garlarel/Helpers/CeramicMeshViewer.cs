@@ -64,15 +64,15 @@ namespace Garlarel.Helpers
                 // object.
                 if(multiMesh.Meshes is IEnumerable<Mesh> enumMeshes)
                 {
-                    var newGo = new GameObject();
-                    newGo.transform.SetParent(go.transform, false);
+                    var multiMeshGo = new GameObject();
+                    multiMeshGo.transform.SetParent(go.transform, false);
 
                     foreach (var mesh in enumMeshes)
                     {
-                        var newNewGo = new GameObject();
-                        newNewGo.transform.SetParent(newGo.transform, false);
-                        newNewGo.AddComponent<MeshRenderer>().material = Material;
-                        newNewGo.AddComponent<MeshFilter>().sharedMesh = mesh;
+                        var meshGo = new GameObject();
+                        meshGo.transform.SetParent(multiMeshGo.transform, false);
+                        meshGo.AddComponent<MeshRenderer>().material = Material;
+                        meshGo.AddComponent<MeshFilter>().sharedMesh = mesh;
                     }
                 }
             }

@@ -28,7 +28,7 @@ namespace Garlarel.LightManagement
 
             var g = new GameObject(name);
             var bc = g.AddComponent<BoxCollider>();
-            var visitor = g.AddComponent<RoomTrigger>();
+            var trigger = g.AddComponent<RoomTrigger>();
 
             g.transform.SetParent (parent);
             g.layer                = layer;
@@ -40,9 +40,9 @@ namespace Garlarel.LightManagement
             bc.center    = Vector3.zero;
             bc.isTrigger = true;
 
-            visitor.Bounds = aabb;
+            trigger.Bounds = aabb;
             
-            return visitor;
+            return trigger;
         }
 
         /// <summary>

@@ -58,11 +58,11 @@ namespace Garlarel.Lighting
                 int index = -1;
                 // Light deletion works by index in the shared list, so the pool's last light is
                 // looked up there first.
-                foreach (var (respectiveI, (nextLight, _)) in LoadedSceneData.Lights.Enumerate())
+                foreach (var (lightIndex, (nextLight, _)) in LoadedSceneData.Lights.Enumerate())
                 {
                     if (nextLight == light)
                     {
-                        index = respectiveI;
+                        index = lightIndex;
                         break;
                     }
                 }

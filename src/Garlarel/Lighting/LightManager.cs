@@ -49,10 +49,10 @@ namespace Garlarel.Lighting
                 matrix = CeramicMatrix4x4.FromUnityMatrix4x4(matrix, CoordinateSystemOrientation.ZUpRightHanded)
             };
 
-            var oldLight = LightLoader.Load(lightInfo);
-            oldLight.shadowNearPlane = 0.01f;
+            var light = LightLoader.Load(lightInfo);
+            light.shadowNearPlane = 0.01f;
             // Appending at the end is what LightGrid relies on to find newly added lights.
-            LoadedSceneData.Lights.Add((oldLight, lightInfo));
+            LoadedSceneData.Lights.Add((light, lightInfo));
         }
 
         public static void AddDirectionalLight(string name, float power, Vector3 position, Quaternion rotation)

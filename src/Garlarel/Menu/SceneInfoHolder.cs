@@ -61,24 +61,24 @@ namespace Garlarel.Menu
             // Controllers are gathered once here, so a controller connected later is never polled.
             InputDevices.GetDevicesWithCharacteristics(InputDeviceCharacteristics.Controller, _devices);
 
-            var cmnds = System.Environment.GetCommandLineArgs();
+            var args = System.Environment.GetCommandLineArgs();
 
             // For the argument "D:/scenes/Room_1.jscene" the resources folder is
             // "D:/scenes/Room_1". If that folder is missing, no scene is loaded.
-            if (cmnds.Length == 2 && File.Exists(cmnds[1]))
+            if (args.Length == 2 && File.Exists(args[1]))
             {
-                var scenePath = Path.GetFullPath(cmnds[1]);
+                var scenePath = Path.GetFullPath(args[1]);
                 var resources = Path.GetDirectoryName(scenePath) + Path.DirectorySeparatorChar + Path.GetFileNameWithoutExtension(scenePath);
 
                 if (Directory.Exists(resources))
                     HoldScene(scenePath, resources);
             }
-            else if (cmnds.Length == 3 && cmnds[1] == "--menu" && Directory.Exists(cmnds[2]))
+            else if (args.Length == 3 && args[1] == "--menu" && Directory.Exists(args[2]))
             {
                 Debug.LogError("menu selected");
                 // No scene is loaded on this path. Setting SceneFolder also lets the primary
                 // button bring the menu back later.
-                Instance.SceneFolder = Path.GetFullPath(cmnds[2]);
+                Instance.SceneFolder = Path.GetFullPath(args[2]);
             }
             else
             {

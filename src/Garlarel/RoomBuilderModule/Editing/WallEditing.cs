@@ -165,7 +165,7 @@ namespace Garlarel
 
         private void Start()
         {
-            Field.onValidateInput = (text, index, symbol) => InputFieldFunctions.MyValidate(symbol);
+            Field.onValidateInput = (text, index, symbol) => InputFieldFunctions.Validate(symbol);
             Field.onEndEdit.AddListener(OnEndEdit);
         }
 

@@ -141,8 +141,8 @@ namespace Garlarel.SceneManagement.DTOs
                         if (WeightsMap != null)
                         {
                             var fName = Path.GetFileName(WeightsMap.filename);
-                            if (objectsStorage.Textures.TryGetValue(fName, out var weight_t))
-                                result.SetTexture("_LayerMaskMap", weight_t);
+                            if (objectsStorage.Textures.TryGetValue(fName, out var weights))
+                                result.SetTexture("_LayerMaskMap", weights);
                             else
                                 Debug.LogError($"Can\'t find texture {fName}.");
                         }
@@ -264,8 +264,8 @@ namespace Garlarel.SceneManagement.DTOs
             if (ceramicMaterial.bumpMap != null)
             {
                 var fName = Path.GetFileName(ceramicMaterial.bumpMap.filename);
-                if (fName != null && objectsStorage.Textures.TryGetValue(fName, out var bumpMp))
-                    material.SetTexture("_BumpMap", bumpMp);
+                if (fName != null && objectsStorage.Textures.TryGetValue(fName, out var bump))
+                    material.SetTexture("_BumpMap", bump);
                 else
                     Debug.LogError($"Can\'t find texture {fName}.");
             }
@@ -335,8 +335,8 @@ namespace Garlarel.SceneManagement.DTOs
             if (ceramicMaterial.bumpMap != null)
             {
                 var fName = Path.GetFileName(ceramicMaterial.bumpMap.filename);
-                if (fName != null && objectsStorage.Textures.TryGetValue(fName, out var bumpMp))
-                    material.SetTexture("_NormalMap" + indexString, bumpMp);
+                if (fName != null && objectsStorage.Textures.TryGetValue(fName, out var bump))
+                    material.SetTexture("_NormalMap" + indexString, bump);
                 else
                     Debug.LogError($"Can\'t find texture {fName}.");
             }

@@ -140,15 +140,15 @@ namespace Garlarel.SceneManagement.Loading
                     var planarReflection = _planars[i].GetComponent<PlanarReflectionProbe>();
                     var scale = _mirrors[i].transform.lossyScale;
                     _planars[i].localRotation *= rot;
-                    var b1 = new Bounds(invRot * Vector3.Scale(cachedVertices[0], scale), Vector3.zero);
+                    var probeBounds = new Bounds(invRot * Vector3.Scale(cachedVertices[0], scale), Vector3.zero);
                     for (var j = 1; j < cachedVertices.Count; j++)
                     {
-                        b1.Encapsulate(invRot * Vector3.Scale(cachedVertices[j], scale));
+                        probeBounds.Encapsulate(invRot * Vector3.Scale(cachedVertices[j], scale));
                     }
 
                     // The measured size replaces the box set at load time, again thickened by
                     // planar_box_offset along up.
-                    planarReflection.settings.influence.boxSize = b1.size + Vector3.up * planar_box_offset;
+                    planarReflection.settings.influence.boxSize = probeBounds.size + Vector3.up * planar_box_offset;
                 }
                 
                 // Only the lists and tables used by this pass are emptied; _planarProbes keeps
@@ -172,16 +172,16 @@ namespace Garlarel.SceneManagement.Loading
         {
             Bounds bound = obj.GetComponent<MeshFilter>().mesh.bounds;
             var go = new GameObject("PlanarProbe", typeof(PlanarReflectionLOD));
-            var mirrorManager = go.AddComponent<PlanarReflectionProbe>();
+            var probe = go.AddComponent<PlanarReflectionProbe>();
 
             // Bounds of size (2, 0, 1) give a box of (2, 0.005, 1); the scene-built handler in
             // Start recomputes this box from the vertices.
             Vector3 scaledSize = (bound.size + (Vector3.up * planar_box_offset));
-            mirrorManager.settings.influence.boxSize = scaledSize;
-            mirrorManager.mode = ProbeSettings.Mode.Realtime;
-            mirrorManager.realtimeMode = ProbeSettings.RealtimeMode.EveryFrame;
+            probe.settings.influence.boxSize = scaledSize;
+            probe.mode = ProbeSettings.Mode.Realtime;
+            probe.realtimeMode = ProbeSettings.RealtimeMode.EveryFrame;
 
-            ConfigureHDReflection(mirrorManager);
+            ConfigureHDReflection(probe);
             
             // Mesh bounds are in the object's local space, so the probe is parented without
             // keeping its world pose and placed at the bounds center in local coordinates.
@@ -194,10 +194,10 @@ namespace Garlarel.SceneManagement.Loading
                 _planarProbes.Add(priority, new List<PlanarReflectionProbe>());
             }
 
-            _planarProbes[priority].Add(mirrorManager);
+            _planarProbes[priority].Add(probe);
             
             _mirrors.Add(obj.transform);
-            _planars.Add(mirrorManager.transform);
+            _planars.Add(probe.transform);
 
             // The first object with a given name gets suffix 0, and later ones get 1, 2 and so on.
             // The key is the name before renaming, so two objects called Mirror become Mirror_0
@@ -205,7 +205,7 @@ namespace Garlarel.SceneManagement.Loading
             _names[obj.name] = _names.ContainsKey(obj.name) ? _names[obj.name] + 1 : 0;
             obj.name = $"{obj.name}_{_names[obj.name]}";
 
-            return mirrorManager;
+            return probe;
         }
 
         public void ActivatePlanarReflections()

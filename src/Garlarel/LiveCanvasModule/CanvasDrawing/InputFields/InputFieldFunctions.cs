@@ -5,15 +5,15 @@ namespace Garlarel.LiveCanvasModule.CanvasDrawing.InputFields
 {
     public static class InputFieldFunctions
     {
-        public static char MyValidate(char newSymbol)
+        public static char Validate(char newSymbol)
         {
-            if (FloatSort.IsMatch(newSymbol.ToString()))
+            if (FloatPattern.IsMatch(newSymbol.ToString()))
             {
                 return newSymbol;
             }
                 return '\0'; // символ будет удален
         }
 
-        static Regex FloatSort = new Regex(@"^[0-9]*(?:\,[0-9]*)?$");
+        static Regex FloatPattern = new Regex(@"^[0-9]*(?:\,[0-9]*)?$");
     }
 }
