@@ -153,7 +153,7 @@ namespace Garlarel.Network
 						break;
 					int packetId = BitConverter.ToInt32(bytes, 0);
 					// The length starts at byte 4, right after the int packet id.
-					long dataSize = BitConverter.ToInt64(bytes, 4);
+					long dataSize = BitConverter.ToInt64(bytes, sizeof(int));
 
 					// The int.MaxValue bound is needed because the buffer and the decoding below
 					// use int lengths. A bad length gets a -1 reply, and the return ends the

@@ -129,7 +129,7 @@ namespace Garlarel.SceneManagement.Loading
         {
             // Each position must be exactly 12 bytes, three 4-byte floats; normals, tangents,
             // binormals and UVs are held to the same size.
-            if (elementSize != 3 * 4)
+            if (elementSize != 3 * sizeof(float))
                 throw new CeramicMeshLoadingException(
                     $"Unsupported vertex format: {elementSize}. Use (x, y, z) of {sizeof(float)}-byte float. Position: {reader.BaseStream.Position}.");
             multiMesh.ReadVerticesAndTriangles(reader, elementCount);
@@ -137,7 +137,7 @@ namespace Garlarel.SceneManagement.Loading
 
         private void BuildNormals(CeramicMultiMesh multiMesh, BinaryReader reader, int elementCount, int elementSize)
         {
-            if (elementSize != 3 * 4)
+            if (elementSize != 3 * sizeof(float))
                 throw new CeramicMeshLoadingException(
                     $"Unsupported normal format: {elementSize}. Use (x, y, z) of {sizeof(float)}-byte float. Position: {reader.BaseStream.Position}.");
             multiMesh.ReadNormals(reader, elementCount);
@@ -145,7 +145,7 @@ namespace Garlarel.SceneManagement.Loading
 
         private void BuildTangents(CeramicMultiMesh multiMesh, BinaryReader reader, int elementCount, int elementSize)
         {
-            if (elementSize != 3 * 4)
+            if (elementSize != 3 * sizeof(float))
                 throw new CeramicMeshLoadingException(
                     $"Unsupported tangent format: {elementSize}. Use (x, y, z) of {sizeof(float)}-byte float. Position: {reader.BaseStream.Position}.");
             // The stored tangents are skipped by seeking past elementCount * elementSize bytes,
@@ -156,7 +156,7 @@ namespace Garlarel.SceneManagement.Loading
 
         private void BuildBinormals(BinaryReader reader, int elementCount, int elementSize)
         {
-            if (elementSize != 3 * 4)
+            if (elementSize != 3 * sizeof(float))
                 throw new CeramicMeshLoadingException(
                     $"Unsupported binormal format: {elementSize}. Use (x, y, z) of {sizeof(float)}-byte float. Position: {reader.BaseStream.Position}.");
             reader.BaseStream.Seek(elementCount * elementSize, SeekOrigin.Current);
@@ -164,7 +164,7 @@ namespace Garlarel.SceneManagement.Loading
 
         private void BuildUVs(CeramicMultiMesh multiMesh, BinaryReader reader, int elementCount, int elementSize)
         {
-            if (elementSize != 3 * 4)
+            if (elementSize != 3 * sizeof(float))
                 throw new CeramicMeshLoadingException(
                     $"Unsupported texture coordinates format: {elementSize}. Use (x, y, _) of {sizeof(float)}-byte float. Position: {reader.BaseStream.Position}.");
             multiMesh.ReadUVs(reader, elementCount);
