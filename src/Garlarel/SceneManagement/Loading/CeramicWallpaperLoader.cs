@@ -65,8 +65,8 @@ namespace Garlarel.SceneManagement.Loading
                 painter.Polygon = poly;
                 painter.gameObject.AddComponent<MeshFilter>().sharedMesh = poly.Triangulate();
                 painter.InvoluteGuid = ceramicPainter.involute;
-                // The offset is converted from Z-up right-handed coordinates, and the cast to
-                // Vector2 drops the z component.
+                // The offset is converted from Z-up right-handed coordinates, and storing it in the
+                // Vector2 Offset drops the z component.
                 painter.Offset = ceramicPainter.offset.ToUnityVector3(CoordinateSystemOrientation.ZUpRightHanded);
             }
         }
